@@ -6,7 +6,6 @@ using System.Text.RegularExpressions;
 using System;
 using System.Collections.Generic;
 using RalteRix.Core;
-using RalteRix.Compatibility;
 
 namespace RalteRix.Core
 {

@@ -19,9 +19,9 @@ using rs = ma.rs;
 
 namespace RalteRix.Core
 {
-    using SsePump = A.D;
-    using OpenAiStreamDecoder = A.d;
-    using StreamedTurn = A.c;
+    using SsePump = AnthropicTranslationDecoder;
+    using OpenAiStreamDecoder = OpenAiTranslationDecoder;
+    using StreamedTurn = StructuredStreamResult;
 
     /// <summary>
     /// A multi-turn SQL Assistant conversation with Anthropic's Messages API or OpenAI's Chat Completions,
@@ -272,7 +272,7 @@ namespace RalteRix.Core
                         if (round > 0) onText?.Invoke(rs.F());
                         // A fresh decoder is made for each round, so nothing from an earlier round
                         // leaks into this one.
-                        if (_provider == AssistantProvider.Anthropic)
+                        if (_provider == AssistantProvider.Claude)
                             streamed.Anthropic = new SsePump(onText);
                         if (_provider == AssistantProvider.OpenAI)
                             streamed.OpenAI = new OpenAiStreamDecoder(onText);
@@ -285,7 +285,7 @@ namespace RalteRix.Core
                         // The finished stream is read from the Anthropic decoder when one was
                         // made, otherwise from the OpenAI decoder, and FromStream turns it into
                         // the same TurnResult a posted body gives.
-                        body = FromStream(streamed.Anthropic != null ? streamed.Anthropic.A() : streamed.OpenAI.A());
+                        body = FromStream(streamed.Anthropic != null ? streamed.Anthropic.ToTranslationResult() : streamed.OpenAI.ToTranslationResult());
                     }
                     else
                     {
@@ -383,10 +383,10 @@ namespace RalteRix.Core
                 // OpenAI decoder.
                 if (Anthropic != null)
                 {
-                    Anthropic.A(line);
+                    Anthropic.AcceptEvent(line);
                     return;
                 }
-                OpenAI.A(line);
+                OpenAI.Accept(line);
             }
         }
 
@@ -484,18 +484,18 @@ namespace RalteRix.Core
         /// <summary>Turns a finished streamed reply into a turn, as if it had come in one body.</summary>
         private static TurnResult FromStream(StreamedTurn s)
         {
-            // Fields of the finished stream are copied across: A to Text, aoy to Turn, aoz to In,
-            // a to Out, and each aox entry to a call.
+            // Fields of the finished stream are copied across: Text to Text, ResponseEnvelope to
+            // Turn, InputTokens to In, OutputTokens to Out, and each ToolCalls entry to a call.
             TurnResult t = new TurnResult();
-            t.Text = s.A.ToString();
-            t.Turn = s.aoy;
-            t.In = s.aoz;
-            t.Out = s.a;
-            foreach (KeyValuePair<string, KeyValuePair<string, object>> call in s.aox)
+            t.Text = s.Text.ToString();
+            t.Turn = s.ResponseEnvelope;
+            t.In = s.InputTokens;
+            t.Out = s.OutputTokens;
+            foreach (KeyValuePair<string, KeyValuePair<string, object>> call in s.ToolCalls)
                 t.Calls.Add(new CallRequest { Id = call.Key, Name = call.Value.Key, Input = call.Value.Value });
-            // A stream that produced neither calls nor text and whose apa value equals rs.bJ() or
+            // A stream that produced neither calls nor text and whose StopReason equals rs.bJ() or
             // rs.bj() is turned into an AssistantException instead of an empty answer.
-            if (t.Calls.Count == 0 && t.Text.Length == 0 && (s.apa == rs.bJ() || s.apa == rs.bj()))
+            if (t.Calls.Count == 0 && t.Text.Length == 0 && (s.StopReason == rs.bJ() || s.StopReason == rs.bj()))
                 throw new AssistantException(rs.bK());
             return t;
         }

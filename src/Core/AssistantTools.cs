@@ -11,7 +11,6 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Text;
 using RalteRix.Core;
-using RalteRix.Compatibility;
 
 namespace RalteRix.Core
 {
@@ -165,7 +164,7 @@ namespace RalteRix.Core
                         // fall through to the failure message.
                         string script = ctx.LoadDefinition?.Invoke(found.Schema, found.Name);
                         if (script != null)
-                            return AssistantConversation.Truncate(script, 40000);
+                            return AssistantConversation.Cap(script, 40000);
                         return "Impossible de lire le script de « " + found + " » (droits ou objet chiffré).";
                     }
                 default:
@@ -253,5 +252,13 @@ namespace RalteRix.Core
             }
             return sb.ToString();
         }
+    }
+
+    /// <summary>Names of the schema tools, as the system prompt gives them to the model.</summary>
+    public static class AssistantAgent
+    {
+        public const string SearchTool = "find_objects";
+        public const string ObjectTool = "get_object";
+        public const string DefinitionTool = "get_definition";
     }
 }

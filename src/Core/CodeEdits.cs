@@ -117,7 +117,7 @@ namespace RalteRix.Core
                 // Variables take the Functions case option.
                 if (token.Kind == TokenKind.Variable && token.Text.StartsWith("@", StringComparison.Ordinal))
                     changed = ChangeCase(token.Text, options.Functions);
-                else if (token.Kind == TokenKind.Identifier)
+                else if (token.Kind == TokenKind.Word)
                 {
                     // && binds tighter than ||, so a dot on either side skips the token. This way
                     // both parts of dbo.Orders stay as written.
@@ -202,14 +202,14 @@ namespace RalteRix.Core
                 SqlToken first = tokens[start], last = tokens[end];
                 // The statement is handled only if its last token ends in the range (from, to].
                 if (last.End <= from || last.End > to || first.IsGo) continue;
-                string keyword = first.Kind == TokenKind.Identifier ? first.Text.ToUpperInvariant() : "";
+                string keyword = first.Kind == TokenKind.Word ? first.Text.ToUpperInvariant() : "";
                 if (keyword == "CREATE" || keyword == "ALTER" || keyword == "DECLARE" || keyword == "BEGIN") continue;
                 // A statement starting with ON is handled only when its second word is DELETE,
                 // UPDATE or NOT.
                 if (keyword == "ON" && !(end > start && (tokens[start + 1].IsWord("DELETE") || tokens[start + 1].IsWord("UPDATE") || tokens[start + 1].IsWord("NOT")))) continue;
                 // A statement is skipped when its last word is a continuer or ends in "_SIGN". The
                 // _SIGN test is case-sensitive.
-                if (last.Kind == TokenKind.Identifier && (StatementContinuers.Contains(last.Text) || last.Text.EndsWith("_SIGN", StringComparison.Ordinal))) continue;
+                if (last.Kind == TokenKind.Word && (StatementContinuers.Contains(last.Text) || last.Text.EndsWith("_SIGN", StringComparison.Ordinal))) continue;
                 SqlToken follower = i < tokens.Count ? tokens[i] : null;
                 // Statements that are only the single word RETURN, COMMIT or ROLLBACK are skipped.
                 if (end == start && (keyword == "RETURN" || keyword == "COMMIT" || keyword == "ROLLBACK")) continue;
@@ -260,7 +260,7 @@ namespace RalteRix.Core
                 }
                 if (token.Start < from || token.End > to || !token.IsIdentifier) continue;
                 // The previous token must be an unquoted QualifyStarters word.
-                if (i == 0 || tokens[i - 1].Kind != TokenKind.Identifier || !QualifyStarters.Contains(tokens[i - 1].Text)) continue;
+                if (i == 0 || tokens[i - 1].Kind != TokenKind.Word || !QualifyStarters.Contains(tokens[i - 1].Text)) continue;
                 // A name followed by a dot is already qualified.
                 if (i + 1 < tokens.Count && tokens[i + 1].Kind == TokenKind.Dot) continue; // 이미 한정됨
                 string value = token.Value;
@@ -327,14 +327,14 @@ namespace RalteRix.Core
             // word seen is kept.
             var ddl = new Dictionary<int, string>();
             for (int i = 0; i < tokens.Count; i++)
-                if (!ddl.ContainsKey(statement[i]) && tokens[i].Kind == TokenKind.Identifier)
+                if (!ddl.ContainsKey(statement[i]) && tokens[i].Kind == TokenKind.Word)
                     ddl[statement[i]] = tokens[i].Text.ToUpperInvariant();
 
             var changes = new List<TextChange>();
             // The loop starts at 1 because every candidate needs a previous token.
             for (int i = 1; i < tokens.Count; i++)
             {
-                if (tokens[i - 1].Kind != TokenKind.Identifier || !QualifyStarters.Contains(tokens[i - 1].Text)) continue;
+                if (tokens[i - 1].Kind != TokenKind.Word || !QualifyStarters.Contains(tokens[i - 1].Text)) continue;
                 // Names inside CREATE, ALTER and DROP statements are never bracketed.
                 if (ddl.TryGetValue(statement[i], out string ddlName) && (ddlName == "CREATE" || ddlName == "ALTER" || ddlName == "DROP")) continue;
                 if (tokens[i - 1].IsWord("INTO") && !(i >= 2 && (tokens[i - 2].IsWord("SELECT") || tokens[i - 2].IsWord("BULK") || tokens[i - 2].IsWord("INSERT")))) continue;
@@ -361,12 +361,12 @@ namespace RalteRix.Core
                 // A single name followed by '(' is a function call and is skipped.
                 if (run.Count == 1 && after < tokens.Count && tokens[after].Kind == TokenKind.OpenParen) continue; // 함수 호출
                 // If any unquoted part is a keyword or a pseudo word, the whole name is skipped.
-                if (run.Any(it => it.Kind == TokenKind.Identifier && (ReservedSet.Contains(it.Text) || Pseudo.Contains(it.Text)))) continue;
+                if (run.Any(it => it.Kind == TokenKind.Word && (ReservedSet.Contains(it.Text) || Pseudo.Contains(it.Text)))) continue;
                 foreach (SqlToken part in run)
                 {
                     // Parts that are already bracketed or lie outside the selection are left as
                     // they are.
-                    if (part.Kind != TokenKind.Identifier || part.Start < from || part.End > to) continue;
+                    if (part.Kind != TokenKind.Word || part.Start < from || part.End > to) continue;
                     if (part.Text.StartsWith("@", StringComparison.Ordinal) || part.Text.StartsWith("#", StringComparison.Ordinal)) continue;
                     changes.Add(new TextChange { Start = part.Start, Length = part.Length, Text = "[" + part.Text + "]" });
                 }

@@ -5,6 +5,7 @@
  * SqlLexer.QuoteIfNeeded.
  */
 using System;
+using Strings = ma.rs;
 using System.Collections.Generic;
 using System.Linq;
 

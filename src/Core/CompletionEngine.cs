@@ -105,7 +105,7 @@ namespace RalteRix.Core
                         // After a DDL verb only objects of the target kind are offered, with no
                         // aliases and no joins. AddDdlAdvisories runs before AddSchemas, so the
                         // later schema items are never flagged.
-                        if (ctx.DdlTarget != DdlTarget.None)
+                        if (ctx.DdlTarget != DdlTarget.Any)
                         {
                             AddObjects(db, items, o => !o.IsSystem && OfTargetKind(o, ctx.DdlTarget), ctx, 10);
                             AddDdlAdvisories(ctx, db, items);
@@ -228,7 +228,7 @@ namespace RalteRix.Core
             // For a DDL context the object filter follows the DDL target. Otherwise it follows the
             // context kind through ObjectFilterFor.
             var qual = ctx.Qualifier;
-            var kindFilter = ctx.DdlTarget != DdlTarget.None
+            var kindFilter = ctx.DdlTarget != DdlTarget.Any
                 ? (Func<DbObject, bool>)(o => OfTargetKind(o, ctx.DdlTarget))
                 : ObjectFilterFor(ctx.Kind);
 
@@ -259,7 +259,7 @@ namespace RalteRix.Core
                     // typed, and uses priority 0.
                     AddObjects(db, name, items, kindFilter, ctx);
 
-                    if (ctx.DdlTarget != DdlTarget.None)
+                    if (ctx.DdlTarget != DdlTarget.Any)
                         AddDdlAdvisories(ctx, db, items);
                 }
                 else
@@ -467,7 +467,7 @@ namespace RalteRix.Core
                 }
                 else if (_settings.AssignAliases &&
                     ctx.Kind == ContextKind.ObjectName &&
-                    ctx.DdlTarget == DdlTarget.None &&
+                    ctx.DdlTarget == DdlTarget.Any &&
                     o.IsRowSource &&
                     ctx.PreviousWord != Ma.into && ctx.PreviousWord != Ma.table && ctx.PreviousWord != Ma.view && ctx.PreviousWord != Ma.synonym && ctx.PreviousWord != Ma.XXXX)
                 {
@@ -1350,7 +1350,7 @@ namespace RalteRix.Core
             {
                 // Only identifier tokens whose text is a reserved word are lowercased. Strings,
                 // comments and other tokens keep their case.
-                if (t.Kind == TokenKind.Identifier && SqlKeywords.Reserved.Contains(t.Text))
+                if (t.Kind == TokenKind.Word && SqlKeywords.Reserved.Contains(t.Text))
                 {
                     for (int i = 0; i < t.Length; i++)
                         sb[t.Start + i] = char.ToLowerInvariant(sb[t.Start + i]);

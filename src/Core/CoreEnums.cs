@@ -11,17 +11,6 @@ namespace RalteRix.Core
         OpenAI
     }
 
-    public enum CompletionTab
-    {
-        All,
-        Objects,
-        Columns,
-        Routines,
-        Keywords,
-        Snippets,
-        Other
-    }
-
     /// <summary>
     /// None is the zero value, so a ContextKind field that is never assigned holds None.
     /// </summary>
@@ -110,7 +99,8 @@ namespace RalteRix.Core
     {
         ReadOnly,
         Modifies,
-        Dangerous
+        Dangerous,
+        ControlsTransactions
     }
 
     public enum TokenKind

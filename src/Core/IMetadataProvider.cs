@@ -3,7 +3,6 @@
  * metadata by name.
  */
 using System.Collections.Generic;
-using RalteRix.Core.Parsing;
 
 namespace RalteRix.Core
 {

@@ -6,6 +6,7 @@
  * and O builds an object for writing.
  */
 using System;
+using Strings = ma.rs;
 using System.Text;
 using System.Collections.Generic;
 

@@ -6,6 +6,7 @@
  * follow it to its target, and ForeignKeysBetween relies on that.
  */
 using System;
+using Strings = ma.rs;
 using System.Collections.Generic;
 using System.Linq;
 

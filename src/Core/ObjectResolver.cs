@@ -46,7 +46,7 @@ namespace RalteRix.Core
             if (token == null) return null;
 
             // A reserved keyword never names an object.
-            if (token.Kind == TokenKind.Keyword && SqlKeywords.Reserved.Contains(token.Text.ToUpperInvariant()))
+            if (token.Kind == TokenKind.Word && SqlKeywords.Reserved.Contains(token.Text.ToUpperInvariant()))
                 return null;
 
             SqlContext context = SqlContextAnalyzer.Analyze(text, token.End);

@@ -262,7 +262,7 @@ ORDER BY 1 DESC, 2, 3;";
                     found.Add(new Finding
                     {
                         Line = LineOf(text, d.Start), Start = d.Start, Length = d.Length, Item = d.Text,
-                        Kind = assignedInDeclare.Contains(d.Text) ? FindingKind.Issue : FindingKind.Style,
+                        Kind = assignedInDeclare.Contains(d.Text) ? FindingKind.AssignedNotRead : FindingKind.Unused,
                         Detail = (definitionStart > 0 && d.Start < toks[definitionStart].Start ? "Unused parameter" : "Unused variable")
                                  + (assignedInDeclare.Contains(d.Text) ? " (assigned but never read)" : "")
                     });

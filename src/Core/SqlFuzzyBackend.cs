@@ -348,4 +348,81 @@ namespace RalteRix.Core
             return ResultBuffer;
         }
     }
+
+    /// <summary>
+    /// Wire names of the two streaming protocols (Anthropic Messages and OpenAI Chat Completions
+    /// server-sent events), the endpoints, and the fixed texts the decoders and CompileError use.
+    /// </summary>
+    internal static class SqlFuzzyBackend
+    {
+        public const string AnthropicMessagesUrl = AssistantConversation.ApiUrl;
+        public const string OpenAiChatUrl = AssistantConversation.OpenAIUrl;
+        public const string SsePrefix = "data:";
+        public const string OpenAiDoneSentinel = "[DONE]";
+        public const string EmptyString = "";
+        public const string EmptyJsonObject = "{}";
+        public const string AssistantErrorPrefix = "Claude API error: ";
+        public const string OpenAiErrorPrefix = "OpenAI API error: ";
+
+        public const string AnthropicTypeMessageStart = "message_start";
+        public const string AnthropicTypeContentBlockStart = "content_block_start";
+        public const string AnthropicTypeContentBlockDelta = "content_block_delta";
+        public const string AnthropicTypeContentBlockStop = "content_block_stop";
+        public const string AnthropicTypeMessageDelta = "message_delta";
+        public const string AnthropicTypeError = "error";
+        public const string AnthropicTypeTextDelta = "text_delta";
+        public const string AnthropicTypeThinkingDelta = "thinking_delta";
+        public const string AnthropicTypeSignatureDelta = "signature_delta";
+        public const string AnthropicTypeInputJsonDelta = "input_json_delta";
+
+        public const string AnthropicKeyMessage = "message";
+        public const string AnthropicKeyMessageUsage = "usage";
+        public const string AnthropicKeyIndex = "index";
+        public const string AnthropicKeyContentBlock = "content_block";
+        public const string AnthropicKeyToolUse = "tool_use";
+        public const string AnthropicKeyDelta = "delta";
+        public const string AnthropicKeyUsage = "usage";
+        public const string AnthropicKeyError = "error";
+        public const string JsonToolCalls = "tool_calls";
+        public const string JsonFunction = "function";
+
+        public const string ErrorLinePrefix = "Line ";
+        public const string ErrorLineSuffix = ": ";
+        public const string ErrorNumberPrefix = " (error ";
+        public const string ErrorNumberSuffix = ")";
+    }
+
+    /// <summary>JSON key names of the streamed events and of the envelope the decoders build.</summary>
+    internal static class AnthropicJson
+    {
+        public const string EvType = "type";
+        public const string Type = "type";
+        public const string EvId = "id";
+        public const string EvName = "name";
+        public const string EvMessage = "message";
+        public const string EvContent = "content";
+        public const string EvDelta = "delta";
+        public const string EvPartialJson = "partial_json";
+        public const string EvArguments = "arguments";
+        public const string EvFinishReason = "finish_reason";
+        public const string EvPromptTokens = "prompt_tokens";
+        public const string EvCompletionTokens = "completion_tokens";
+        public const string InputTokens = "input_tokens";
+        public const string OutputTokens = "output_tokens";
+        public const string StopReason = "stop_reason";
+        public const string ToolUse = "tool_use";
+        public const string Input = "input";
+        public const string Text = "text";
+        public const string Thinking = "thinking";
+        public const string Signature = "signature";
+        public const string Role = "role";
+        public const string Assistant = "assistant";
+    }
+
+    /// <summary>Top-level keys of an OpenAI streamed chunk.</summary>
+    internal static class AnthropicModels
+    {
+        public const string EnvelopeUsage = "usage";
+        public const string EnvelopeChoices = "choices";
+    }
 }

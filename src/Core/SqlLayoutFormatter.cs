@@ -164,7 +164,7 @@ namespace RalteRix.Core {
                     continue;
                 }
 
-                string word = t.Kind == TokenKind.Keyword ? t.Text.ToUpperInvariant() : null;
+                string word = t.Kind == TokenKind.Word ? t.Text.ToUpperInvariant() : null;
                 // A semicolon is never counted as a statement start even when its statement number
                 // differs, so it stays attached to the end of the previous line.
                 bool startsStatement = t.IsGo || statementOf[t] != statement && !(t.Kind == TokenKind.Semicolon) || forceStatement;
@@ -416,7 +416,7 @@ namespace RalteRix.Core {
                     // modifier. Either way it starts a line at the item column, or one level in
                     // when there is no item column.
                     if((JoinPrefixes.Contains(word) && FindNext(t) != null && (FindNext(t).IsWord(ma.rs.fn()) || FindNext(t).IsWord(ma.rs.IX()) || FindNext(t).IsWord(ma.rs.fo()) || FindNext(t).IsWord(ma.rs.ld()) || FindNext(t).IsWord(ma.rs.dU()) || FindNext(t).IsWord(ma.rs.lE()))
-                        || (word == ma.rs.fn() || word == ma.rs.fo()) && (prev == null || prev.Kind != TokenKind.Keyword || !JoinModifiers.Contains(prev.Text)))
+                        || (word == ma.rs.fn() || word == ma.rs.fo()) && (prev == null || prev.Kind != TokenKind.Word || !JoinModifiers.Contains(prev.Text)))
                         && clause.Keyword == "FROM") {
                         output.Line(clause.ItemColumn >= 0 ? clause.ItemColumn : clause.Indent + o.IndentSize);
                         output.Write(text);
@@ -623,7 +623,7 @@ namespace RalteRix.Core {
 
             if(previousWordToken.Kind == TokenKind.OpenParen) {
                 // A reserved word that is not a function keeps a space before its parenthesis.
-                bool spaced = previousWordAC.Kind == TokenKind.Keyword && ReservedSet.Contains(previousWordAC.Text) && !BuiltInFunctions.Contains(previousWordAC.Text);
+                bool spaced = previousWordAC.Kind == TokenKind.Word && ReservedSet.Contains(previousWordAC.Text) && !BuiltInFunctions.Contains(previousWordAC.Text);
                 // Before a parenthesis, a space is kept if the source had one, or added after a
                 // reserved non-function keyword; a function name stays directly against its
                 // parenthesis.
@@ -658,7 +658,7 @@ namespace RalteRix.Core {
             if(t.Kind == TokenKind.Variable && t.Text.StartsWith(ma.rs.ev(), StringComparison.Ordinal)) {
                 return t.Text.ToUpperInvariant();
             }
-            if(t.Kind != TokenKind.Keyword) {
+            if(t.Kind != TokenKind.Word) {
                 return t.Text;
             }
             if(ReservedSet.Contains(word) || ExtraKeywords.Contains(word)) {
@@ -686,7 +686,7 @@ namespace RalteRix.Core {
                 if(left[i].Kind != right[i].Kind) {
                     return false;
                 }
-                bool ignoreCase = left[i].Kind == TokenKind.Keyword || left[i].Kind == TokenKind.Variable && left[i].Text.StartsWith(ma.rs.ev(), StringComparison.Ordinal);
+                bool ignoreCase = left[i].Kind == TokenKind.Word || left[i].Kind == TokenKind.Variable && left[i].Text.StartsWith(ma.rs.ev(), StringComparison.Ordinal);
                 string leftText = left[i].Kind == TokenKind.Comment ? left[i].Text.TrimEnd() : left[i].Text;
                 string rightText = right[i].Kind == TokenKind.Comment ? right[i].Text.TrimEnd() : right[i].Text;
                 if(!string.Equals(leftText, rightText, ignoreCase ? StringComparison.OrdinalIgnoreCase : StringComparison.Ordinal)) {

@@ -16,18 +16,18 @@ namespace RalteRix.Core {
         public bool StartsLine;
         public bool Unterminated;
 
-        public bool IsIdentifier => this.Kind == TokenKind.Keyword || this.Kind == TokenKind.QuotedIdentifier;
+        public bool IsIdentifier => this.Kind == TokenKind.Word || this.Kind == TokenKind.QuotedIdentifier;
 
         // Whether the token is the specific keyword, compared without regard to case.
         public bool IsWord(string word) {
-            return this.Kind == TokenKind.Keyword && string.Equals(this.Text, word, StringComparison.OrdinalIgnoreCase);
+            return this.Kind == TokenKind.Word && string.Equals(this.Text, word, StringComparison.OrdinalIgnoreCase);
         }
 
         /// <summary>
         /// GO counts only as a keyword at the start of its line; elsewhere the same word is an
         /// ordinary keyword.
         /// </summary>
-        public bool IsGo => this.Kind == TokenKind.Keyword && this.StartsLine && string.Equals(this.Text, "GO", StringComparison.OrdinalIgnoreCase);
+        public bool IsGo => this.Kind == TokenKind.Word && this.StartsLine && string.Equals(this.Text, "GO", StringComparison.OrdinalIgnoreCase);
 
         public override string ToString() {
             return this.Kind.ToString() + "(" + this.Text;

@@ -31,6 +31,9 @@ namespace RalteRix.Licensing
         /// </summary>
         public const string Product = "RalteRix";
 
+        /// <summary>Edition of a trial licence.</summary>
+        public const string ProEdition = "Pro";
+
         /// <summary>
         /// Cached verification key text, filled on the first successful LoadPublicKey call. A
         /// missing resource is not cached, so the lookup is retried on each call.

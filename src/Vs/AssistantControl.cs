@@ -107,4 +107,20 @@ namespace RalteRix.Vs
             Content = new AssistantControl();
         }
     }
+
+    /// <summary>Content of the Assistant tool window.</summary>
+    public sealed class AssistantControl : UserControl
+    {
+        /// <summary>The control of the open Assistant window, null until one is created.</summary>
+        public static AssistantControl Current { get; private set; }
+
+        public AssistantControl()
+        {
+            Current = this;
+        }
+
+        internal void RunAction(AssistantAction action)
+        {
+        }
+    }
 }

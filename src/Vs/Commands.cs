@@ -15,6 +15,7 @@ using System.Diagnostics;
 using System.IO;
 using System.Linq;
 using Microsoft.Win32;
+using Microsoft.VisualStudio;
 using Microsoft.VisualStudio.ComponentModelHost;
 using Microsoft.VisualStudio.Editor;
 using Microsoft.VisualStudio.Shell;
@@ -133,9 +134,9 @@ namespace RalteRix.Vs
             /* Query assistant - runs against the working SQL. */
             void Ask(int id, string name, AssistantAction action)
                 => service.AddCommand(new MenuCommand((s, e) => Safe(name, () =>
-                    { if (Licensed("RalteRix Assistant")) package.A(c => c.RunAction(action)); }), new CommandID(CommandSet, id)));
+                    { if (Licensed("RalteRix Assistant")) package.ShowAssistant(c => c.RunAction(action)); }), new CommandID(CommandSet, id)));
             // All four assistant commands use the same licence prompt text; their own name only
-            // appears in Safe's failure log. The work is handed to package.A with a callback that
+            // appears in Safe's failure log. The work is handed to package.ShowAssistant with a callback that
             // calls RunAction with the chosen action.
             Ask(AskExplainCmd, "Explain query", AssistantAction.Explain);
             Ask(AskOptimizeCmd, "Optimize query", AssistantAction.Optimize);
@@ -474,7 +475,7 @@ namespace RalteRix.Vs
 
             // A table's DDL is built locally by ScriptBuilder. Every other kind of object has its
             // definition loaded from the server.
-            if (obj.Kind == DbObjectKind.Table)
+            if (obj.Kind == ObjectKind.Table)
             {   /* A table has no CREATE/ALTER - script its current DDL instead. */
                 OpenScript(conn, db, obj, "-- Tables can't be altered as a whole; this is the table's current definition.\r\n"
                                           + ScriptBuilder.CreateTable(obj));

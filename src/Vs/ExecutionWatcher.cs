@@ -79,7 +79,7 @@ namespace RalteRix.Vs
         public int QueryStatus(ref Guid pguidCmdGroup, uint cCmds, OLECMD[] prgCmds, IntPtr pCmdText)
         {
             // Status queries are left entirely to other command targets.
-            return OleConstants.OLECMDERR_E_UNKNOWNGROUP;
+            return (int)Microsoft.VisualStudio.OLE.Interop.Constants.OLECMDERR_E_UNKNOWNGROUP;
         }
 
         public int Exec(ref Guid pguidCmdGroup, uint nCmdID, uint nCmdexecopt, IntPtr pvaIn, IntPtr pvaOut)
@@ -91,7 +91,7 @@ namespace RalteRix.Vs
             catch (Exception ex) { Log.Error("Execution watcher", ex); }
             // Not claiming the command lets the normal Execute handler run; exceptions are logged
             // and swallowed so a watcher failure never stops the query.
-            return OleConstants.OLECMDERR_E_UNKNOWNGROUP;
+            return (int)Microsoft.VisualStudio.OLE.Interop.Constants.OLECMDERR_E_UNKNOWNGROUP;
         }
 
         private static void OnExecute()

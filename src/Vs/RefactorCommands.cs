@@ -23,7 +23,7 @@ namespace RalteRix.Vs
             // Editor views and buffers may only be used on the UI thread; this throws at once if
             // the command is called from any other thread.
             ThreadHelper.ThrowIfNotOnUIThread();
-            var view = Commands.ActiveView(focus: true);
+            var view = Commands.ActiveView(mustHaveFocus: true);
             if (view == null) { Log.Status("RalteRix Studio: open a query window first"); return; }
 
             var sql = view.TextSnapshot.GetText();
@@ -36,7 +36,7 @@ namespace RalteRix.Vs
                 return;
             }
 
-            var kind = target.Kind == RenameTargetKind.Variable ? "variable" : "alias";
+            var kind = target.Kind == RenameKind.Variable ? "variable" : "alias";
             // The dialog's validator runs Refactor.Rename on each candidate only to see whether it
             // throws. A null return accepts the name, and an ArgumentException's message is shown
             // as the reason. The hint pluralises the count: 1 span reads '1 place', 3 spans read
@@ -73,7 +73,7 @@ namespace RalteRix.Vs
         public static void UnusedVariables()
         {
             ThreadHelper.ThrowIfNotOnUIThread();
-            var view = Commands.ActiveView(focus: true);
+            var view = Commands.ActiveView(mustHaveFocus: true);
             if (view == null) { Log.Status("RalteRix Studio: open a query window first"); return; }
 
             // Variables and parameters found unused come back as offsets into this text. With none
@@ -101,7 +101,7 @@ namespace RalteRix.Vs
         public static void ExecuteStatement()
         {
             ThreadHelper.ThrowIfNotOnUIThread();
-            var view = Commands.ActiveView(focus: true);
+            var view = Commands.ActiveView(mustHaveFocus: true);
             // Unlike the other commands, a missing view ends this one without a status message.
             if (view == null) return;
 
@@ -154,7 +154,7 @@ namespace RalteRix.Vs
         public static void Outline()
         {
             ThreadHelper.ThrowIfNotOnUIThread();
-            var view = Commands.ActiveView(focus: true);
+            var view = Commands.ActiveView(mustHaveFocus: true);
             if (view == null) { Log.Status("RalteRix Studio: open a query window first"); return; }
 
             // One item per statement in the script; an empty result only sets a status message.
