@@ -162,7 +162,7 @@ namespace RalteRix.Core
 
                         // LoadDefinition is optional, so a missing callback and a null result both
                         // fall through to the failure message.
-                        string script = ctx.LoadDefinition?.Invoke(found.Schema, found.Name);
+                        string script = ctx.LoadDefinition?.Invoke(db.Name, found.Schema + "." + found.Name);
                         if (script != null)
                             return AssistantConversation.Cap(script, 40000);
                         return "Impossible de lire le script de « " + found + " » (droits ou objet chiffré).";
