@@ -41,7 +41,7 @@ namespace RalteRix
 
         public sealed class Entry
         {
-            public string Kind;             // registry | json
+            public string Kind;             // reg (registry) | json
             public string Sid;              // the user's SID, used to find the hive on restore
             public string Location;         // registry: path under the hive root; json: full path to settings.json
             public bool   Original;         // what was there before we switched it off
@@ -74,7 +74,7 @@ namespace RalteRix
                     // Malformed lines and unknown kinds are skipped instead of failing the whole
                     // read.
                     if (p.Length != 4) continue;
-                    if (p[0] != "registry" && p[0] != "json") continue;
+                    if (p[0] != "reg" && p[0] != "registry" && p[0] != "json") continue;
                     // Only "1" reads as true; every other flag reads as false.
                     list.Add(new Entry { Kind = p[0], Sid = p[1], Location = p[2], Original = string.Equals(p[3], "1", StringComparison.OrdinalIgnoreCase) });
                 }
@@ -135,11 +135,12 @@ namespace RalteRix
         {
             using (var k = userRoot.OpenSubKey(keyPath))
             {
-                // A missing key or value gives null. An integer maps nonzero to true, and anything
-                // else goes through bool.TryParse, giving null if that fails.
+                // A missing key or value gives null. An integer, or the "1" / "0" that
+                // WriteRegistry stores, maps nonzero to true, and anything else goes through
+                // bool.TryParse, giving null if that fails.
                 object v = k?.GetValue(RegistryValue);
                 if (v == null) return null;
-                if (v is int i) return i != 0;
+                if (v is int i || int.TryParse(v.ToString(), out i)) return i != 0;
                 return bool.TryParse(v.ToString(), out bool b) ? (bool?)b : null;
             }
         }

@@ -3,7 +3,8 @@
  * build, and returns an UpdateInfo, or null on any failure, so callers treat every problem as no
  * answer. Pre-release suffixes are cut off before any comparison. A stamp file under local
  * application data limits automatic checks to one per calendar day: callers ask ShouldAutoCheck
- * first, then call StampChecked once a check has run.
+ * first, then call StampChecked once a check has run. The environment variable RALTERIX_UPDATE_URL,
+ * when set, names the manifest to ask instead of UpdateManifestUrl.
  */
 using System;
 using System.Net.Http;
@@ -22,6 +23,10 @@ namespace RalteRix
         public const string UpdateManifestUrl = "https://updates.example/products/ralterix/latest.json";
 
         public static bool UpdateRequired;
+
+        /// <summary>The manifest asked: RALTERIX_UPDATE_URL when set, else UpdateManifestUrl.</summary>
+        private static string ManifestUrl =>
+            Environment.GetEnvironmentVariable("RALTERIX_UPDATE_URL") is string url && url.Length > 0 ? url : UpdateManifestUrl;
 
         /// <summary>
         /// One client serves every check, and its 10-second timeout bounds how long a check can
@@ -51,7 +56,7 @@ namespace RalteRix
         {
             try
             {
-                string json = await http.GetStringAsync(UpdateManifestUrl).ConfigureAwait(false);
+                string json = await http.GetStringAsync(ManifestUrl).ConfigureAwait(false);
                 var m = Json.Obj(Json.Parse(json));
                 string latest = Json.Str(m, "latest");
                 Version latestV, currentV;
