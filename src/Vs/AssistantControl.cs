@@ -253,20 +253,22 @@ namespace RalteRix.Vs
             _conversation.Model = o.AssistantProvider == AssistantProvider.OpenAI ? o.AssistantOpenAIModel : o.AssistantModel;
             _conversation.ReasoningEffort = o.AssistantSpeed == AssistantSpeed.Fast ? "low" : o.AssistantSpeed == AssistantSpeed.Thorough ? "high" : "medium";
 
-            IWpfTextView view = Commands.ActiveView(false);
-            SsmsConnection conn = SsmsConnection.ForActiveWindow();
-            AssistantContext ctx = Context(o, view, conn, action != null || o.AssistantIncludeEditor);
-            if (action != null && string.IsNullOrWhiteSpace(ctx.EditorText)) { Log.Status("RalteRix Studio: open a query window with SQL first"); return; }
-
-            if (_chat.Title == null) { _chat.Title = ChatHistory.TitleFrom(question); _chat.Server = ctx.Server; _chat.Database = ctx.Database; }
-            AddEntry(new ChatEntry { Role = You, Text = action != null ? question + "\n\n" + ctx.EditorText : question });
-            var streamed = U.Txt("", 13);
-            _transcript.Children.Add(streamed);
             _cts = new CancellationTokenSource();
             CancellationToken ct = _cts.Token;
             Busy(true);
+            bool asked = false;
             try
             {
+                IWpfTextView view = Commands.ActiveView(false);
+                SsmsConnection conn = SsmsConnection.ForActiveWindow();
+                AssistantContext ctx = Context(o, view, conn, action != null || o.AssistantIncludeEditor);
+                if (action != null && string.IsNullOrWhiteSpace(ctx.EditorText)) { Log.Status("RalteRix Studio: open a query window with SQL first"); return; }
+
+                if (_chat.Title == null) { _chat.Title = ChatHistory.TitleFrom(question); _chat.Server = ctx.Server; _chat.Database = ctx.Database; }
+                AddEntry(new ChatEntry { Role = You, Text = action != null ? question + "\n\n" + ctx.EditorText : question });
+                asked = true;
+                var streamed = U.Txt("", 13);
+                _transcript.Children.Add(streamed);
                 if (conn != null && (action == AssistantAction.ExplainErrors || action == AssistantAction.Optimize))
                 {
                     string sql = ctx.EditorText, db = ctx.Database;
@@ -295,6 +297,7 @@ namespace RalteRix.Vs
                 _cts = null;
                 Busy(false);
             }
+            if (!asked) return;
             _chat.Provider = o.AssistantProvider.ToString();
             _chat.Model = _conversation.Model;
             _usage.Text = UsageMeter.Format(_chat.Model, _chat.InputTokens, _chat.OutputTokens);
