@@ -5,7 +5,8 @@
  * straight away. Tool calls are assembled from fragments spread over many events and parsed only
  * at the end, either at a block's stop event or in ToTranslationResult. ToTranslationResult is
  * called after the stream ends to build the assistant message envelope and finish the tool-call
- * list. An error payload raises AssistantException from inside the feed call.
+ * list. An error payload raises AssistantException from inside the feed call. SqlFuzzyBackend,
+ * AnthropicJson and AnthropicModels hold the wire names and fixed texts the decoders use.
  */
 using System;
 using System.Collections.Generic;
