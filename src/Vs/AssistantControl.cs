@@ -195,6 +195,9 @@ namespace RalteRix.Vs
 
         private static OptionsPage Options => (OptionsPage)RalteRixPackage.Instance.GetDialogPage(typeof(OptionsPage));
 
+        /// <summary>"Rows shown per result", at least one.</summary>
+        private static int MaxRows => Math.Max(1, Options.AssistantMaxRows);
+
         // ----- API key -----
 
         /// <summary>Shows the chosen provider's key masked with Remove, or a box to enter and save one.</summary>
@@ -345,7 +348,7 @@ namespace RalteRix.Vs
                     QueryResult r = await RunAsync(conn, view, string.IsNullOrEmpty(database) ? ctx.Database : database, sql, ct);
                     if (r == null) return "The user refused to run this SQL.";
                     _activity.Text = r.Summary;
-                    return o.AssistantShareResults ? r.ToText(Math.Max(1, o.AssistantMaxRows)) : r.Summary;
+                    return o.AssistantShareResults ? r.ToText(MaxRows) : r.Summary;
                 };
             return ctx;
         }
@@ -377,7 +380,7 @@ namespace RalteRix.Vs
                 if (choice == Permission.Allow) _allowedView = view;
                 rollback = choice == Permission.Rollback;
             }
-            int maxRows = Math.Max(1, Options.AssistantMaxRows);
+            int maxRows = MaxRows;
             return await Task.Run(() =>
             {
                 using (System.Data.IDbConnection c = conn.Connect(database))
@@ -417,7 +420,7 @@ namespace RalteRix.Vs
             try
             {
                 QueryResult r = await RunAsync(conn, Commands.ActiveView(false), conn.CurrentDatabase, sql, _cts.Token);
-                if (r != null) AddEntry(new ChatEntry { Role = Result, Text = r.ToText(Math.Max(1, Options.AssistantMaxRows)), Note = conn.CurrentDatabase });
+                if (r != null) AddEntry(new ChatEntry { Role = Result, Text = r.ToText(MaxRows), Note = conn.CurrentDatabase });
             }
             catch (OperationCanceledException) { }
             catch (Exception ex) { _transcript.Children.Add(U.Notice(G.Error, ex.GetBaseException().Message, "Danger")); }
