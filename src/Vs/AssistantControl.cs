@@ -250,7 +250,13 @@ namespace RalteRix.Vs
         {
             OptionsPage o = Options;
             string key = AssistantKeyStore.Load(o.AssistantProvider);
-            if (key == null) { _transcript.Children.Add(U.Notice(G.Key, "Enter your " + o.AssistantProvider + " API key above first.", "Warning")); return; }
+            if (key == null)
+            {
+                // The provider may have changed in the options since the key area was drawn.
+                ShowKey();
+                _transcript.Children.Add(U.Notice(G.Key, "Enter your " + o.AssistantProvider + " API key above first.", "Warning"));
+                return;
+            }
             // A provider change clears the conversation; the chat on screen is seeded back into it.
             if (_conversation.Provider != o.AssistantProvider) { _conversation.Provider = o.AssistantProvider; _conversation.Seed(_chat.Entries); }
             _conversation.Model = o.AssistantProvider == AssistantProvider.OpenAI ? o.AssistantOpenAIModel : o.AssistantModel;
