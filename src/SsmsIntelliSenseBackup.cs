@@ -151,7 +151,7 @@ namespace RalteRix
         /// Not a JSON round-trip: the existing line is replaced in place, or a new line is inserted
         /// after the first brace, so comments and ordering in the file survive.
         /// </summary>
-        private static readonly Regex JsonValueLine = new Regex(@"(?im)^(?<lead>[ \t]*)(?:" + Regex.Escape(Moniker) + @"|correctnessAnalysis\.liveErrors)[ \t]*:[ \t]*[^,\r\n}]+", RegexOptions.IgnoreCase);
+        private static readonly Regex JsonValueLine = new Regex(@"(?im)^(?<lead>[ \t]*)""?(?:" + Regex.Escape(Moniker) + @"|correctnessAnalysis\.liveErrors)""?[ \t]*:[ \t]*[^,\r\n}]+", RegexOptions.IgnoreCase);
 
         public static void WriteSettingsJson(string path, bool value)
         {
@@ -163,7 +163,7 @@ namespace RalteRix
             {
                 // Only the first matching line is rewritten. The lead group keeps its indentation,
                 // and the old value is replaced up to the next comma, line end or closing brace.
-                txt = JsonValueLine.Replace(txt, "${lead}" + Moniker + ": " + on, 1);
+                txt = JsonValueLine.Replace(txt, "${lead}\"" + Moniker + "\": " + on, 1);
             }
             else
             {
@@ -173,9 +173,9 @@ namespace RalteRix
                 if (brace < 0) { txt += "{ }"; brace = txt.IndexOf('{'); }
                 bool empty = txt.Substring(brace + 1).TrimStart().StartsWith("}");
                 // The comma is added only when members follow. For example, "{}" becomes "{", a
-                // newline, then "    <moniker>: false}"; in "{"a": 1}" the new line ends with a
+                // newline, then "    "<moniker>": false}"; in "{"a": 1}" the new line ends with a
                 // comma before the existing member.
-                txt = txt.Insert(brace + 1, "\r\n    " + Moniker + ": " + on + (empty ? "" : ","));
+                txt = txt.Insert(brace + 1, "\r\n    \"" + Moniker + "\": " + on + (empty ? "" : ","));
             }
             // The file is written as UTF-8 without a byte-order mark.
             File.WriteAllText(path, txt, new UTF8Encoding(false));

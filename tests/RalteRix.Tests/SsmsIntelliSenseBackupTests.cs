@@ -54,7 +54,7 @@ namespace RalteRix.Tests
             SsmsIntelliSenseBackup.WriteRegistry(Registry.CurrentUser, Key, false);
             SsmsIntelliSenseBackup.Remember("reg", Key, true);
             string settings = Path.Combine(_dir, "settings.json");
-            SsmsIntelliSenseBackup.WriteSettingsJson(settings, false);
+            File.WriteAllText(settings, "{\n  \"" + SsmsIntelliSenseBackup.Moniker + "\": false,\n  \"environment.theme\": \"dark\"\n}\n");
             SsmsIntelliSenseBackup.Remember("json", settings, true);
             // Another user's note, whose hive is not loaded: it can't be restored now.
             string otherNotes = Path.Combine(_dir, "other", "AppData", "Local", "RalteRix", "ssms-intellisense.txt");
@@ -65,8 +65,12 @@ namespace RalteRix.Tests
 
             Assert.Equal(2, restored);
             Assert.True(SsmsIntelliSenseBackup.ReadRegistry(Registry.CurrentUser, Key));
-            Assert.Contains(SsmsIntelliSenseBackup.Moniker + ": true", File.ReadAllText(settings));
-            Assert.DoesNotContain(": false", File.ReadAllText(settings));
+            string json = File.ReadAllText(settings);
+            string restoredLine = "\"" + SsmsIntelliSenseBackup.Moniker + "\": true";
+            Assert.Equal(json.IndexOf(restoredLine), json.LastIndexOf(restoredLine));
+            Assert.Contains(restoredLine + ",", json);
+            Assert.DoesNotContain(": false", json);
+            Assert.Contains("\n  \"environment.theme\": \"dark\"\n}", json);
             Assert.False(File.Exists(SsmsIntelliSenseBackup.UserFile));
             Assert.Single(SsmsIntelliSenseBackup.Read(otherNotes));
         }
