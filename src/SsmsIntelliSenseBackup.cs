@@ -5,7 +5,8 @@
  * Write, one pipe-separated line per entry. RestoreAll walks the current user's notes plus the
  * notes under every profile folder. It writes each original to the current user's hive, to another
  * user's loaded hive found by the stored SID, or into the JSON file, then rewrites each notes file
- * with only the entries that failed.
+ * with only the entries that failed. A note from another profile's file is written only inside that
+ * profile, and is otherwise kept.
  */
 using System;
 using System.Collections.Generic;
@@ -151,7 +152,7 @@ namespace RalteRix
         /// Not a JSON round-trip: the existing line is replaced in place, or a new line is inserted
         /// after the first brace, so comments and ordering in the file survive.
         /// </summary>
-        private static readonly Regex JsonValueLine = new Regex(@"(?im)^(?<lead>[ \t]*)""?(?:" + Regex.Escape(Moniker) + @"|correctnessAnalysis\.liveErrors)""?[ \t]*:[ \t]*[^,\r\n}]+", RegexOptions.IgnoreCase);
+        private static readonly Regex JsonValueLine = new Regex(@"(?im)^(?<lead>[ \t]*)""?" + Regex.Escape(Moniker) + @"""?[ \t]*:[ \t]*[^,\r\n}]+", RegexOptions.IgnoreCase);
 
         public static void WriteSettingsJson(string path, bool value)
         {
@@ -187,7 +188,8 @@ namespace RalteRix
         /// Put back every value this install changed.
         ///
         /// Walks the current user's note file and the note file of every profile under
-        /// <paramref name="usersRoot"/>. Entries that could not be restored are kept for a later run.
+        /// <paramref name="usersRoot"/>. Entries that could not be restored are kept for a later run, and
+        /// so are notes in another profile's file that reach outside that profile.
         /// </summary>
         public static int RestoreAll(string usersRoot)
         {
@@ -212,12 +214,17 @@ namespace RalteRix
                 var left = Read(file);
                 // Missing or empty notes files are skipped and left untouched.
                 if (left.Count == 0) continue;
+                // Another profile's notes sit at <profile>\AppData\Local\RalteRix, so the profile
+                // folder is three levels above the notes folder.
+                string profile = string.Equals(file, UserFile, StringComparison.OrdinalIgnoreCase) ? null
+                    : Path.GetFullPath(Path.Combine(Path.GetDirectoryName(file), "..", "..", "..")) + Path.DirectorySeparatorChar;
 
                 var remaining = new List<Entry>();
                 foreach (var e in left)
                 {
                     try
                     {
+                        if (profile != null && !InProfile(profile, e)) { remaining.Add(e); continue; }
                         if (e.Kind == "json")
                         {
                             // Only when the settings file is still there.
@@ -257,6 +264,19 @@ namespace RalteRix
             }
             // The total covers every file, including json entries whose settings file had gone.
             return done;
+        }
+
+        /// <summary>
+        /// Whether a note from the notes file of the profile folder <paramref name="profile"/> stays
+        /// inside that profile: its settings.json lies under the folder, or its SID is the one
+        /// whose profile the folder is.
+        /// </summary>
+        private static bool InProfile(string profile, Entry e)
+        {
+            if (e.Kind == "json") return Path.GetFullPath(e.Location).StartsWith(profile, StringComparison.OrdinalIgnoreCase);
+            using (var k = Registry.LocalMachine.OpenSubKey(@"SOFTWARE\Microsoft\Windows NT\CurrentVersion\ProfileList\" + e.Sid))
+                return k?.GetValue("ProfileImagePath") is string path && string.Equals(
+                    Path.GetFullPath(path).TrimEnd(Path.DirectorySeparatorChar) + Path.DirectorySeparatorChar, profile, StringComparison.OrdinalIgnoreCase);
         }
     }
 }

@@ -126,9 +126,9 @@ namespace RalteRix
                 string f = StampFile;
                 // The folder may not exist yet on the first run.
                 System.IO.Directory.CreateDirectory(System.IO.Path.GetDirectoryName(f));
-                // The time is written in the universal sortable pattern, which ShouldAutoCheck
-                // parses back with DateTime.TryParse.
-                System.IO.File.WriteAllText(f, DateTime.Now.ToString("u"));
+                // The time is written as UTC in the universal sortable pattern, which ShouldAutoCheck
+                // parses back to local time with DateTime.TryParse.
+                System.IO.File.WriteAllText(f, DateTime.UtcNow.ToString("u"));
             }
             catch (Exception ex) { Log.Error("Stamping the update check failed", ex); }
         }

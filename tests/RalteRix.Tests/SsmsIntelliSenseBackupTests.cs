@@ -54,9 +54,9 @@ namespace RalteRix.Tests
             SsmsIntelliSenseBackup.WriteRegistry(Registry.CurrentUser, Key, false);
             SsmsIntelliSenseBackup.Remember("reg", Key, true);
             string settings = Path.Combine(_dir, "settings.json");
-            File.WriteAllText(settings, "{\n  \"" + SsmsIntelliSenseBackup.Moniker + "\": false,\n  \"environment.theme\": \"dark\"\n}\n");
+            File.WriteAllText(settings, "{\n  \"correctnessAnalysis.liveErrors\": true,\n  \"" + SsmsIntelliSenseBackup.Moniker + "\": false,\n  \"environment.theme\": \"dark\"\n}\n");
             SsmsIntelliSenseBackup.Remember("json", settings, true);
-            // Another user's note, whose hive is not loaded: it can't be restored now.
+            // Another user's note, which can't be restored from here: it is kept.
             string otherNotes = Path.Combine(_dir, "other", "AppData", "Local", "RalteRix", "ssms-intellisense.txt");
             Directory.CreateDirectory(Path.GetDirectoryName(otherNotes));
             File.WriteAllText(otherNotes, "reg|S-1-5-21-1-2-3-1001|" + Key + "|1\n");
@@ -70,6 +70,7 @@ namespace RalteRix.Tests
             Assert.Equal(json.IndexOf(restoredLine), json.LastIndexOf(restoredLine));
             Assert.Contains(restoredLine + ",", json);
             Assert.DoesNotContain(": false", json);
+            Assert.Contains("{\n  \"correctnessAnalysis.liveErrors\": true,\n", json);
             Assert.Contains("\n  \"environment.theme\": \"dark\"\n}", json);
             Assert.False(File.Exists(SsmsIntelliSenseBackup.UserFile));
             Assert.Single(SsmsIntelliSenseBackup.Read(otherNotes));
