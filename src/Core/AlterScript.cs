@@ -59,11 +59,11 @@ namespace RalteRix.Core {
         i -= 2;
       if (i < 1 || tokens[i].Kind != TokenKind.Word || !Routines.Contains(tokens[i].Text))
         return -1;
-      if (!tokens[i - 1].IsWord("OR"))
+      if (!tokens[i - 1].IsWord("CREATE") && !tokens[i - 1].IsWord("ALTER"))
         return -1;
       int start = tokens[i - 1].Start;
       // CREATE OR ALTER . CREATE is what's actually in front now, so the new header starts there.
-      if (i >= 3 && tokens[i - 2].IsWord("ALTER") && tokens[i - 3].IsWord("CREATE"))
+      if (i >= 3 && tokens[i - 2].IsWord("OR") && tokens[i - 3].IsWord("CREATE"))
         start = tokens[i - 3].Start;
       return start;
     }

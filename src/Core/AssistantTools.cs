@@ -68,7 +68,7 @@ namespace RalteRix.Core
             "input_schema", Json.O("type", "object", "properties",
                 Json.O("sql", Json.O("type", "string", "description", "La requête SELECT à exécuter."),
                        "setvar", Json.O("type", "string", "description", "Ex. [\"@Id=5\",\"@Nom='x'\"]. SQL Server uniquement.")),
-                "required", new List<object> { "sql", "setvar" }));
+                "required", new List<object> { "sql" }));
 
         /// <summary>
         /// Builds a short label for a tool call from its name and input, and unknown names get a

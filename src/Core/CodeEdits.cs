@@ -279,15 +279,16 @@ namespace RalteRix.Core
         }
 
         /// <summary>
-        /// Collects names that follow FROM or a comma when AS comes next, and names that follow
-        /// FROM when '(' comes next. The set is case-insensitive.
+        /// Collects names that follow FROM or a comma when AS comes next, or the alias after that AS
+        /// when one follows it, and names that follow FROM when '(' comes next. "FROM t AS o" gives
+        /// o, and ", c AS (" gives the common table expression c. The set is case-insensitive.
         /// </summary>
         static HashSet<string> CollectAliases(List<SqlToken> tokens)
         {
             var set = new HashSet<string>(StringComparer.OrdinalIgnoreCase);
             for (int i = 0; i + 2 < tokens.Count; i++)
                 if ((tokens[i].IsWord("FROM") || tokens[i].Kind == TokenKind.Comma) && tokens[i + 1].IsIdentifier && (tokens[i + 2].IsWord("AS") || (tokens[i + 2].Kind == TokenKind.OpenParen && tokens[i].IsWord("FROM"))))
-                    set.Add(tokens[i + 1].Value);
+                    set.Add(tokens[i + 2].IsWord("AS") && i + 3 < tokens.Count && tokens[i + 3].IsIdentifier ? tokens[i + 3].Value : tokens[i + 1].Value);
             return set;
         }
 

@@ -69,7 +69,7 @@ namespace RalteRix.Core
         {
             var items = new List<CompletionItem>();
             _ctx = ctx;
-            if (ctx.Kind == ContextKind.None) return items;
+            if (ctx.Kind == ContextKind.None) { IsLoading = false; return items; }
 
             // A database named by the query text (UseDatabase) wins over the connection's current
             // database.

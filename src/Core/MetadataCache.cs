@@ -46,9 +46,11 @@ namespace RalteRix.Core
                 && DateTime.UtcNow - entry.StartedAt > TimeSpan.FromSeconds(30))
             {
                 // One retry after a back-off; without it a transient network blip
-                // would keep that database unloaded until restart.
-                var retried = Start(server, database, connect);
-                _cache[key] = retried;
+                // would keep that database unloaded until restart. Only the first caller to see
+                // this faulted entry replaces it, so concurrent callers share the one retry.
+                lock (entry)
+                    if (_cache.TryGetValue(key, out var current) && current == entry)
+                        _cache[key] = Start(server, database, connect);
                 return null;
             }
 
@@ -91,9 +93,10 @@ namespace RalteRix.Core
             var fresh = Start(server, database, connect);
             // With good data present, the old entry keeps serving until the new load completes,
             // and a failed reload leaves it in place; with no entry or an unfinished one, the new
-            // task replaces it at once.
+            // task replaces it at once. The swap runs on the thread that completes the load, as
+            // Loaded is raised.
             if (old != null && old.Task.Status == TaskStatus.RanToCompletion)
-                fresh.Task.ContinueWith(t => { if (t.Status == TaskStatus.RanToCompletion) _cache[key] = fresh; });
+                fresh.Task.ContinueWith(t => { if (t.Status == TaskStatus.RanToCompletion) _cache[key] = fresh; }, TaskContinuationOptions.ExecuteSynchronously);
             else
                 _cache[key] = fresh;
         }
@@ -129,7 +132,6 @@ namespace RalteRix.Core
                     using (var conn = connect(database))
                     {
                         var metadata = MetadataReader.Load(conn, database);
-                        Loaded?.Invoke(server, database);
                         return metadata;
                     }
                 }
@@ -141,6 +143,9 @@ namespace RalteRix.Core
                     throw;
                 }
             });
+            // Raised once the task has completed, so a Loaded handler that calls Get sees the new
+            // metadata.
+            entry.Task.ContinueWith(t => Loaded?.Invoke(server, database), TaskContinuationOptions.OnlyOnRanToCompletion);
             return entry;
         }
 

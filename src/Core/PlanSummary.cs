@@ -94,7 +94,7 @@ namespace RalteRix.Core
                         XElement op = t.Item1.Elements().SelectMany(m => m.Elements(ns + "Object")).FirstOrDefault()
                                    ?? t.Item1.Descendants(ns + "Object").FirstOrDefault();
                         string detail = op == null ? "" : "  [" + string.Join(", ",
-                            new[] { "Schema", "Table", "Index" }.Select(a => (string)op.Attribute(a)).Where(s => !string.IsNullOrEmpty(s)));
+                            new[] { "Schema", "Table", "Index" }.Select(a => (string)op.Attribute(a)).Where(s => !string.IsNullOrEmpty(s))) + "]";
                         // Share of the statement cost: a self cost of 3 in a statement costing 12
                         // prints "25%"; a zero statement cost prints "-".
                         string pct = stmtCost > 0 ? (100 * t.Item2 / stmtCost).ToString("0", CultureInfo.InvariantCulture) + "%" : "-";
@@ -115,20 +115,21 @@ namespace RalteRix.Core
                         if (tt != null) sb.Append("      predicate: ").Append(Cond(tt, 160)).Append('\n');
                     }
 
-                    // Each group prints as database → schema.table followed by its equality and
-                    // inequality columns; a kind with no columns is left out of the list.
-                    foreach (XElement miss in stmt.Descendants(ns + "MissingIndex"))
-                        using (IEnumerator<XElement> g = miss.Elements(ns + "MissingIndexGroup").GetEnumerator())
+                    // Each missing index of a group prints as database → schema.table followed by
+                    // its equality and inequality columns; a kind with no columns is left out of
+                    // the list.
+                    foreach (XElement miss in stmt.Descendants(ns + "MissingIndexGroup"))
+                        using (IEnumerator<XElement> g = miss.Elements(ns + "MissingIndex").GetEnumerator())
                             while (g.MoveNext())
                             {
                                 XElement group = g.Current;
 
-                                sb.Append("  missing index: ").Append((string)miss.Attribute("Database")).Append(" → ")
+                                sb.Append("  missing index: ").Append((string)group.Attribute("Database")).Append(" → ")
                                   .Append((string)group.Attribute("Schema")).Append('.').Append((string)group.Attribute("Table"))
-                                  .Append(" (").Append(string.Join(", ", new[] { Cols("EqualityColumns", ref group), Cols("InequalityColumns", ref group) }.Where(s => s.Length > 0))).Append(")");
+                                  .Append(" (").Append(string.Join(", ", new[] { Cols("EQUALITY", ref group), Cols("INEQUALITY", ref group) }.Where(s => s.Length > 0))).Append(")");
 
-                                string inc = Cols("IncludeColumns", ref group);
-                                if (inc.Length > 0) sb.Append(" include (").Append(inc).Append(']');
+                                string inc = Cols("INCLUDE", ref group);
+                                if (inc.Length > 0) sb.Append(" include (").Append(inc).Append(')');
                                 sb.Append('\n');
                             }
 

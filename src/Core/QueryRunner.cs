@@ -169,7 +169,7 @@ namespace RalteRix.Core
                         }
                     }
                 }
-                catch (Exception ex) when (!(ex is OperationCanceledException) || !ct.IsCancellationRequested) { res.Error = ex.GetBaseException().Message; }
+                catch (Exception ex) { if (!(ex is OperationCanceledException) || !ct.IsCancellationRequested) res.Error = ex.GetBaseException().Message; }
                 finally
                 {
                     activeCmd = null;

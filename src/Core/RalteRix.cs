@@ -155,8 +155,8 @@ namespace RalteRix.Core
                 string value = names[i] + (i < ps.Count - 1 ? "," : "");
                 // Each entry is padded to the widest name-and-value text plus one, then followed
                 // by a comment with the type and OUTPUT marker; the first entry starts with a
-                // single space and the rest with the indent.
-                sb.Append(i == 0 ? " " : Indent).Append(value.PadRight(width)).Append(" -- ").Append(ps[i].TypeName).Append(ps[i].IsOutput ? " OUTPUT" : "");
+                // single space and the rest with a line break and the indent.
+                sb.Append(i == 0 ? " " : NewLine + Indent).Append(value.PadRight(width)).Append(" -- ").Append(ps[i].TypeName).Append(ps[i].IsOutput ? " OUTPUT" : "");
             }
             return sb.ToString();
         }
@@ -197,7 +197,7 @@ namespace RalteRix.Core
                 case "datetime2":
                 case "smalldatetime": return "''";
                 case "time": return "'00:00:00'";
-                case "datetimeoffset": return "'0000-00-00 00:00:00.0 +00:00'";
+                case "datetimeoffset": return "'1900-01-01 00:00:00.0 +00:00'";
                 case "uniqueidentifier": return "'00000000-0000-0000-0000-000000000000'";
                 default: return "NULL";
             }

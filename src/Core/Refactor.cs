@@ -241,17 +241,19 @@ ORDER BY 1 DESC, 2, 3;";
                     // as a parameter.
                     bool procParam = definitionStart > i && prev != null && (prev.Kind == TokenKind.Comma || prev.Kind == TokenKind.OpenParen || prev.IsIdentifier)
                                      && !(prev.Kind == TokenKind.Operator);
-                    // Only tokens that reach this line become candidates; the first occurrence is
-                    // kept as the position reported.
+                    // Only tokens that reach this line or the DECLARE line below become candidates;
+                    // the first occurrence is kept as the position reported.
                     if (forLoopDeclaration || procParam) { if (!declared.ContainsKey(t.Text)) declared[t.Text] = t; continue; }
                     // Assignment targets are =, +=, -=, *= and /= after SET, SELECT or a comma, as
                     // in "SET @n = 1".
                     bool simpleAssign = next != null && next.Kind == TokenKind.Operator && (next.Text == "=" || (next.Text.Length == 2 && next.Text[1] == '=' && "+-*/".IndexOf(next.Text[0]) >= 0))
                                         && prev != null && (prev.IsWord("SET") || prev.IsWord("SELECT") || prev.Kind == TokenKind.Comma);
                     bool insideDeclare = prev != null && (prev.IsWord("DECLARE") || prev.Kind == TokenKind.Comma) && Enumerable.Range(firstTokenOfStatement[paramOf[i]], i - firstTokenOfStatement[paramOf[i]]).Any(x => toks[x].IsWord("DECLARE"));
-                    // When the next token is two characters long, as with "SET @n += 1", the
-                    // variable is also counted as read because the old value is used.
-                    if (simpleAssign || insideDeclare) { assignedInDeclare.Add(t.Text); if (next != null && next.Text.Length == 2) used.Add(t.Text); }
+                    // A variable named in a DECLARE becomes a candidate like the ones above. When
+                    // the next token is two characters long, as with "SET @n += 1", the variable
+                    // is also counted as read because the old value is used.
+                    if (insideDeclare) { if (!declared.ContainsKey(t.Text)) declared[t.Text] = t; }
+                    else if (simpleAssign) { assignedInDeclare.Add(t.Text); if (next != null && next.Text.Length == 2) used.Add(t.Text); }
                     else used.Add(t.Text);
                 }
                 // Unused items assigned somewhere are reported as Issue, others as Style; the

@@ -814,6 +814,11 @@ namespace RalteRix.Core {
             // Writes such a string of text onto the current line.
             public void Write(string value) {
                 this.text.Append(value);
+                // A value with its own line breaks, such as a block comment, ends a line inside it.
+                int lastBreak = value.LastIndexOf('\n');
+                if(lastBreak >= 0) {
+                    this.lineStart = this.text.Length - value.Length + lastBreak + 1;
+                }
                 // Whitespace-only writes leave AtLineStart true, so a space written at the start
                 // of a line can still be replaced by re-indenting it.
                 if(value.Length > 0 && value.Trim().Length > 0) {

@@ -202,7 +202,7 @@ namespace RalteRix.Core
                         case ';': token.Kind = TokenKind.Semicolon; break;
                         default:
                             token.Kind = TokenKind.Operator;
-                            if (index < length && "=<>!%&|^~+-*/".IndexOf(text[index]) >= 0
+                            if (index < length && "=<>!%&|^~*/".IndexOf(text[index]) >= 0
                                 && "<>!=&|~+-*/".IndexOf(ch) >= 0)
                             {
                                 index++; // two-character operator like <>, <=, >=, !=, ||

@@ -87,9 +87,15 @@ namespace RalteRix.Core
                 }
                 string verb = grp[head].Kind == TokenKind.Word ? grp[head].Text.ToUpperInvariant() : grp[head].Text;
                 string target = Target(grp, head);
-                // Scans every token of the statement, so a WHERE inside a subquery or CTE body
-                // also counts.
-                bool hasWhere = grp.Any(t => t.IsWord("WHERE"));
+                // Only a WHERE outside parentheses counts, so one inside a subquery or CTE body
+                // does not.
+                bool hasWhere = false;
+                for (int i = 0, pd = 0; i < grp.Count; i++)
+                {
+                    if (grp[i].Kind == TokenKind.OpenParen) pd++;
+                    else if (grp[i].Kind == TokenKind.CloseParen) pd--;
+                    else if (pd == 0 && grp[i].IsWord("WHERE")) hasWhere = true;
+                }
 
                 switch (verb)
                 {
@@ -103,6 +109,8 @@ namespace RalteRix.Core
                         }
                         else
                         {
+                            // The table read from is named after FROM, not after SELECT.
+                            target = Target(grp, grp.FindIndex(head, t => t.IsWord("FROM")));
                             risk.Statements.Add("SELECT" + (target == null ? "" : " from " + target));
                         }
                         break;
@@ -170,12 +178,13 @@ namespace RalteRix.Core
                     risk.Warnings.Add("Contains a server-level command (SHUTDOWN / KILL / WAITFOR) - review before running.");
             }
 
-            bool writes = risk.ChangesData || risk.ChangesSchema || risk.RunsProcedures || risk.ControlsTransactions;
-            // Warnings take priority: an UPDATE without WHERE gives Modifies, a lone INSERT has no
-            // warning so its flag yields ControlsTransactions, and a plain SELECT gives ReadOnly.
-            risk.Level = risk.Warnings.Count > 0 ? SqlRiskLevel.Modifies : writes ? SqlRiskLevel.ControlsTransactions : SqlRiskLevel.ReadOnly;
-            // Added only when another warning has already set Modifies and no data or schema
-            // change was seen, so it never changes Level.
+            bool writes = risk.ChangesData || risk.ChangesSchema || risk.RunsProcedures;
+            // A warning or a change gives Modifies: an UPDATE without WHERE, a lone INSERT or a
+            // procedure call. Transaction control alone gives ControlsTransactions, and a plain
+            // SELECT gives ReadOnly.
+            risk.Level = risk.Warnings.Count > 0 || writes ? SqlRiskLevel.Modifies : risk.ControlsTransactions ? SqlRiskLevel.ControlsTransactions : SqlRiskLevel.ReadOnly;
+            // Added when procedures run and no data or schema change was seen, so it never
+            // changes Level.
             if (risk.RunsProcedures && risk.Level == SqlRiskLevel.Modifies && !risk.ChangesData && !risk.ChangesSchema)
                 risk.Warnings.Add("This SQL runs a procedure, whose effect cannot be verified - its source is unknown to ralterix.");
             return risk;
