@@ -510,9 +510,9 @@ namespace RalteRix.Vs
             string text = "USE " + SqlLexer.QuoteIfNeeded(db) + ";\r\n" + "GO\r\n\r\n" + script.TrimEnd() + "\r\nGO\r\n";
             if (!OpenQueryWindow(conn, text))
             {
-                // Clipboard exceptions are swallowed, so the status message still appears even if
-                // the copy fails.
-                try { System.Windows.Clipboard.SetText(text); } catch { }
+                // When the copy fails too, the error is logged and the status says so.
+                try { System.Windows.Clipboard.SetText(text); }
+                catch (Exception ex) { Log.Error("Copying the script", ex); Log.Status("RalteRix Studio: couldn't open a new query window or copy the script"); return; }
                 Log.Status("RalteRix Studio: couldn't open a new query window; the script is on the clipboard");
                 return;
             }

@@ -100,9 +100,10 @@ namespace RalteRix.Vs
                     "<Border CornerRadius=\"9\" Background=\"White\">" +
                         "<Border.Effect><DropShadowEffect BlurRadius=\"10\" ShadowDepth=\"2\" Direction=\"270\" Opacity=\"0.14\" Color=\"#1F1E1D\"/></Border.Effect>" +
                     "</Border>" +
-                    "<Border x:Name=\"Face\" CornerRadius=\"9\" Background=\"White\" BorderBrush=\"#E0DDD3\" BorderThickness=\"1\" Padding=\"5,4,9,4\">" +
+                    "<Border x:Name=\"Face\" CornerRadius=\"9\" BorderBrush=\"#E0DDD3\" BorderThickness=\"1\" Padding=\"5,4,9,4\">" +
                         "<Border.Style>" +
                             "<Style TargetType=\"Border\">" +
+                                "<Setter Property=\"Background\" Value=\"White\"/>" +
                                 "<Style.Triggers><Trigger Property=\"IsMouseOver\" Value=\"True\"><Setter Property=\"Background\" Value=\"#FAF9F5\"/></Trigger></Style.Triggers>" +
                             "</Style>" +
                         "</Border.Style>" +

@@ -242,12 +242,13 @@ namespace RalteRix.Vs
                 try
                 {
                     // On the summary tab the copied text is tab-separated, one header line then
-                    // one line per column. A nullable int column named Id becomes "Id", a tab,
-                    // "int", a tab, "NULL". Every other tab copies the script text.
+                    // one line per row the tab shows, columns or else parameters. A nullable int
+                    // column named Id becomes "Id", a tab, "int", a tab, "NULL". Every other tab
+                    // copies the script text.
                     Clipboard.SetText((tabs.SelectedItem == summaryTab)
                         ? "Column\tData type\tNullability" + Environment.NewLine +
-                          string.Join(Environment.NewLine, target.Object.Target.Columns.Select(c =>
-                              c.Name + "\t" + c.TypeName + "\t" + (c.Nullable ? "NULL" : "NOT NULL")))
+                          string.Join(Environment.NewLine, ((ListView)root.FindName("Summary")).ItemsSource.Cast<SummaryRow>().Select(r =>
+                              r.Name + "\t" + r.Type + "\t" + r.Nullability))
                         : scriptText);
                     // The confirmation label reverts after 1.6 seconds. Each click starts its own
                     // timer, and each timer stops itself after its first tick.

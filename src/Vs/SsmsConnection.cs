@@ -149,12 +149,18 @@ namespace RalteRix.Vs
                     var create = core.GetType().GetMethod("CreateConnectionObject", BindingFlags.Public | BindingFlags.Instance, null, Type.EmptyTypes, null);
                     if (create?.Invoke(core, null) is IDbConnection c)
                     {
-                        // Hand back an open connection on the requested database.
-                        if (c.State != ConnectionState.Open) c.Open();
-                        // The factory's connection may land on another database, so a
-                        // case-insensitive mismatch is corrected with ChangeDatabase.
-                        if (!string.IsNullOrEmpty(database) && !string.Equals(c.Database, database, StringComparison.OrdinalIgnoreCase)) c.ChangeDatabase(database);
-                        return c;
+                        try
+                        {
+                            // Hand back an open connection on the requested database.
+                            if (c.State != ConnectionState.Open) c.Open();
+                            // The factory's connection may land on another database, so a
+                            // case-insensitive mismatch is corrected with ChangeDatabase.
+                            if (!string.IsNullOrEmpty(database) && !string.Equals(c.Database, database, StringComparison.OrdinalIgnoreCase)) c.ChangeDatabase(database);
+                            return c;
+                        }
+                        // A connection that failed to open or switch is released before the
+                        // fallback.
+                        catch { c.Dispose(); throw; }
                     }
                 }
             }
