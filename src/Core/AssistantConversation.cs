@@ -19,10 +19,6 @@ using rs = ma.rs;
 
 namespace RalteRix.Core
 {
-    using SsePump = AnthropicTranslationDecoder;
-    using OpenAiStreamDecoder = OpenAiTranslationDecoder;
-    using StreamedTurn = StructuredStreamResult;
-
     /// <summary>
     /// A multi-turn SQL Assistant conversation with Anthropic's Messages API or OpenAI's Chat Completions,
     /// both with tool use. The history is kept as the list of message objects in the current provider's
@@ -273,7 +269,7 @@ namespace RalteRix.Core
                         // A fresh decoder is made for each round, so nothing from an earlier round
                         // leaks into this one.
                         if (_provider == AssistantProvider.Claude)
-                            streamed.Anthropic = new SsePump(onText);
+                            streamed.Anthropic = new AnthropicStreamDecoder(onText);
                         if (_provider == AssistantProvider.OpenAI)
                             streamed.OpenAI = new OpenAiStreamDecoder(onText);
                         // Each streamed line goes to streamed.Line, which feeds whichever decoder
@@ -285,7 +281,7 @@ namespace RalteRix.Core
                         // The finished stream is read from the Anthropic decoder when one was
                         // made, otherwise from the OpenAI decoder, and FromStream turns it into
                         // the same TurnResult a posted body gives.
-                        body = FromStream(streamed.Anthropic != null ? streamed.Anthropic.ToTranslationResult() : streamed.OpenAI.ToTranslationResult());
+                        body = FromStream(streamed.Anthropic != null ? streamed.Anthropic.ToResult() : streamed.OpenAI.ToResult());
                     }
                     else
                     {
@@ -374,7 +370,7 @@ namespace RalteRix.Core
         /// <summary>Hands each streamed line to whichever provider's decoder this round uses.</summary>
         private sealed class StreamedBody
         {
-            public SsePump Anthropic;
+            public AnthropicStreamDecoder Anthropic;
             public OpenAiStreamDecoder OpenAI;
 
             public void Line(string line)
@@ -482,7 +478,7 @@ namespace RalteRix.Core
         }
 
         /// <summary>Turns a finished streamed reply into a turn, as if it had come in one body.</summary>
-        private static TurnResult FromStream(StreamedTurn s)
+        private static TurnResult FromStream(StructuredStreamResult s)
         {
             // Fields of the finished stream are copied across: Text to Text, ResponseEnvelope to
             // Turn, InputTokens to In, OutputTokens to Out, and each ToolCalls entry to a call.

@@ -41,7 +41,7 @@ namespace RalteRix.Core
             // Any provider other than OpenAI takes the second branch: its key goes in its own
             // header, alongside a fixed version header.
             bool openAi = provider == AssistantProvider.OpenAI;
-            var request = new HttpRequestMessage(HttpMethod.Post, openAi ? SqlFuzzyBackend.OpenAiChatUrl : SqlFuzzyBackend.AnthropicMessagesUrl);
+            var request = new HttpRequestMessage(HttpMethod.Post, openAi ? StreamProtocol.OpenAiChatUrl : StreamProtocol.AnthropicMessagesUrl);
 
             if (openAi)
             {
@@ -113,7 +113,7 @@ namespace RalteRix.Core
                             // following whitespace are removed before the rest goes to onData,
                             // which runs inside this loop, so an exception it throws ends the
                             // stream.
-                            if (line.StartsWith(SqlFuzzyBackend.SsePrefix, StringComparison.Ordinal))
+                            if (line.StartsWith(StreamProtocol.SsePrefix, StringComparison.Ordinal))
                             {
                                 onData(line.Substring(5).TrimStart());
                             }

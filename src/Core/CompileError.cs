@@ -11,7 +11,7 @@ namespace RalteRix.Core
         public string Message;
         public override string ToString()
         {
-            return SqlFuzzyBackend.ErrorLinePrefix + Line + SqlFuzzyBackend.ErrorLineSuffix + Message + (Number > 0 ? SqlFuzzyBackend.ErrorNumberPrefix + Number + SqlFuzzyBackend.ErrorNumberSuffix : SqlFuzzyBackend.EmptyString);
+            return StreamProtocol.ErrorLinePrefix + Line + StreamProtocol.ErrorLineSuffix + Message + (Number > 0 ? StreamProtocol.ErrorNumberPrefix + Number + StreamProtocol.ErrorNumberSuffix : StreamProtocol.EmptyString);
         }
     }
 }

@@ -3,10 +3,10 @@
  * Each decoder is fed one data payload at a time and parses it as JSON. It adds text, token counts
  * and stop reason to its ResultBuffer as they arrive and forwards each text piece to onText
  * straight away. Tool calls are assembled from fragments spread over many events and parsed only
- * at the end, either at a block's stop event or in ToTranslationResult. ToTranslationResult is
+ * at the end, either at a block's stop event or in ToResult. ToResult is
  * called after the stream ends to build the assistant message envelope and finish the tool-call
- * list. An error payload raises AssistantException from inside the feed call. SqlFuzzyBackend,
- * AnthropicJson and AnthropicModels hold the wire names and fixed texts the decoders use.
+ * list. An error payload raises AssistantException from inside the feed call. StreamProtocol,
+ * AnthropicJson and OpenAiJson hold the wire names and fixed texts the decoders use.
  */
 using System;
 using System.Collections.Generic;
@@ -18,7 +18,7 @@ namespace RalteRix.Core
     /// <summary>
     /// Each ToolCalls entry holds the call id, then the name paired with the parsed argument
     /// object; that object is null when the arguments failed to parse. ResponseEnvelope stays null
-    /// until ToTranslationResult fills it.
+    /// until ToResult fills it.
     /// </summary>
     internal sealed class StructuredStreamResult
     {
@@ -30,7 +30,7 @@ namespace RalteRix.Core
         public readonly List<KeyValuePair<string, KeyValuePair<string, object>>> ToolCalls = new List<KeyValuePair<string, KeyValuePair<string, object>>>();
     }
 
-    internal sealed class AnthropicTranslationDecoder
+    internal sealed class AnthropicStreamDecoder
     {
         private readonly Action<string> onText;
         /// <summary>
@@ -44,7 +44,7 @@ namespace RalteRix.Core
         private readonly Dictionary<int, StringBuilder> jsonParts = new Dictionary<int, StringBuilder>();
         public readonly StructuredStreamResult ResultBuffer = new StructuredStreamResult();
 
-        public AnthropicTranslationDecoder(Action<string> onText)
+        public AnthropicStreamDecoder(Action<string> onText)
         {
             this.onText = onText;
         }
@@ -58,37 +58,35 @@ namespace RalteRix.Core
             var evt = Json.Parse(data);
             string type = Json.Str(evt, AnthropicJson.EvType);
 
-            if (type == SqlFuzzyBackend.AnthropicTypeMessageStart)
+            if (type == StreamProtocol.AnthropicTypeMessageStart)
             {
-                var usage = Json.Get(Json.Get(evt, SqlFuzzyBackend.AnthropicKeyMessage), SqlFuzzyBackend.AnthropicKeyMessageUsage);
+                var usage = Json.Get(Json.Get(evt, StreamProtocol.AnthropicKeyMessage), StreamProtocol.AnthropicKeyMessageUsage);
                 var usageInput = Json.Get(usage, AnthropicJson.InputTokens);
                 // Token counts arrive as double, and a missing or non-numeric value is skipped.
                 // The start event's counts are added rather than assigned.
-                if (usageInput is double)
+                if (usageInput is double inputTokens)
                 {
-                    double d = (double)usageInput;
-                    ResultBuffer.InputTokens += (int)d;
+                    ResultBuffer.InputTokens += (int)inputTokens;
                 }
 
                 var usageOutput = Json.Get(usage, AnthropicJson.OutputTokens);
-                if (!(usageOutput is double))
+                if (!(usageOutput is double outputTokens))
                 {
                     return;
                 }
 
-                double d2 = (double)usageOutput;
-                ResultBuffer.OutputTokens += (int)d2;
+                ResultBuffer.OutputTokens += (int)outputTokens;
                 return;
             }
 
-            if (type == SqlFuzzyBackend.AnthropicTypeContentBlockStart)
+            if (type == StreamProtocol.AnthropicTypeContentBlockStart)
             {
-                int index = (int)(double)Json.Get(evt, SqlFuzzyBackend.AnthropicKeyIndex);
+                int index = (int)(double)Json.Get(evt, StreamProtocol.AnthropicKeyIndex);
                 // The block is copied so later deltas can append to it without altering the parsed
                 // event.
-                var block = new Dictionary<string, object>(Json.Obj(Json.Get(evt, SqlFuzzyBackend.AnthropicKeyContentBlock)) ?? new Dictionary<string, object>());
+                var block = new Dictionary<string, object>(Json.Obj(Json.Get(evt, StreamProtocol.AnthropicKeyContentBlock)) ?? new Dictionary<string, object>());
                 blocks[index] = block;
-                if (Json.Str(block, AnthropicJson.Type) != SqlFuzzyBackend.AnthropicKeyToolUse)
+                if (Json.Str(block, AnthropicJson.Type) != StreamProtocol.AnthropicKeyToolUse)
                 {
                     return;
                 }
@@ -96,31 +94,31 @@ namespace RalteRix.Core
                 return;
             }
 
-            if (type == SqlFuzzyBackend.AnthropicTypeContentBlockDelta)
+            if (type == StreamProtocol.AnthropicTypeContentBlockDelta)
             {
-                int index = (int)(double)Json.Get(evt, SqlFuzzyBackend.AnthropicKeyIndex);
+                int index = (int)(double)Json.Get(evt, StreamProtocol.AnthropicKeyIndex);
                 if (!blocks.TryGetValue(index, out Dictionary<string, object> block))
                 {
                     return;
                 }
-                var delta = Json.Get(evt, SqlFuzzyBackend.AnthropicKeyDelta);
+                var delta = Json.Get(evt, StreamProtocol.AnthropicKeyDelta);
                 string deltaType = Json.Str(delta, AnthropicJson.Type);
                 // Thinking and signature pieces are concatenated onto the block so they reach the
                 // envelope. Argument fragments go to the index's JSON buffer, which exists only
                 // for tool-use blocks.
-                if (deltaType != SqlFuzzyBackend.AnthropicTypeTextDelta)
+                if (deltaType != StreamProtocol.AnthropicTypeTextDelta)
                 {
-                    if (deltaType == SqlFuzzyBackend.AnthropicTypeThinkingDelta)
+                    if (deltaType == StreamProtocol.AnthropicTypeThinkingDelta)
                     {
                         block[AnthropicJson.Thinking] = Json.Str(block, AnthropicJson.Thinking) + Json.Str(delta, AnthropicJson.Thinking);
                         return;
                     }
-                    if (deltaType == SqlFuzzyBackend.AnthropicTypeSignatureDelta)
+                    if (deltaType == StreamProtocol.AnthropicTypeSignatureDelta)
                     {
                         block[AnthropicJson.Signature] = Json.Str(block, AnthropicJson.Signature) + Json.Str(delta, AnthropicJson.Signature);
                         return;
                     }
-                    if (deltaType != SqlFuzzyBackend.AnthropicTypeInputJsonDelta)
+                    if (deltaType != StreamProtocol.AnthropicTypeInputJsonDelta)
                     {
                         return;
                     }
@@ -130,16 +128,16 @@ namespace RalteRix.Core
 
                 // Each text piece goes three ways: onto the block for the envelope, into the
                 // overall reply text, and out to onText as soon as it arrives.
-                string chunk = Json.Str(delta, AnthropicJson.Text) ?? SqlFuzzyBackend.EmptyString;
+                string chunk = Json.Str(delta, AnthropicJson.Text) ?? StreamProtocol.EmptyString;
                 block[AnthropicJson.Text] = Json.Str(block, AnthropicJson.Text) + chunk;
                 ResultBuffer.Text.Append(chunk);
                 onText?.Invoke(chunk);
                 return;
             }
 
-            if (type == SqlFuzzyBackend.AnthropicTypeContentBlockStop)
+            if (type == StreamProtocol.AnthropicTypeContentBlockStop)
             {
-                int index = (int)(double)Json.Get(evt, SqlFuzzyBackend.AnthropicKeyIndex);
+                int index = (int)(double)Json.Get(evt, StreamProtocol.AnthropicKeyIndex);
                 // Only tool-use blocks have a JSON buffer, so only they become tool calls here.
                 // Fragments are parsed once after being joined: for example, pieces {"a": and 1}
                 // become {"a":1}.
@@ -168,11 +166,11 @@ namespace RalteRix.Core
                 return;
             }
 
-            if (type == SqlFuzzyBackend.AnthropicTypeMessageDelta)
+            if (type == StreamProtocol.AnthropicTypeMessageDelta)
             {
                 // The stop reason is replaced only when this event carries one.
-                ResultBuffer.StopReason = Json.Str(Json.Get(evt, SqlFuzzyBackend.AnthropicKeyDelta), AnthropicJson.StopReason) ?? ResultBuffer.StopReason;
-                var usage = Json.Get(evt, SqlFuzzyBackend.AnthropicKeyUsage);
+                ResultBuffer.StopReason = Json.Str(Json.Get(evt, StreamProtocol.AnthropicKeyDelta), AnthropicJson.StopReason) ?? ResultBuffer.StopReason;
+                var usage = Json.Get(evt, StreamProtocol.AnthropicKeyUsage);
                 var outputTokens = Json.Get(usage, AnthropicJson.OutputTokens);
                 if (!(outputTokens is double tokenCount))
                 {
@@ -184,12 +182,12 @@ namespace RalteRix.Core
                 return;
             }
 
-            if (type != SqlFuzzyBackend.AnthropicTypeError)
+            if (type != StreamProtocol.AnthropicTypeError)
             {
                 return;
             }
             // Uses the error's message when present, otherwise the whole raw payload.
-            throw new AssistantException(SqlFuzzyBackend.AssistantErrorPrefix + (Json.Str(Json.Get(evt, SqlFuzzyBackend.AnthropicKeyError), AnthropicJson.EvMessage) ?? data));
+            throw new AssistantException(StreamProtocol.AssistantErrorPrefix + (Json.Str(Json.Get(evt, StreamProtocol.AnthropicKeyError), AnthropicJson.EvMessage) ?? data));
         }
 
         /// <summary>
@@ -197,7 +195,7 @@ namespace RalteRix.Core
         /// unless the stop reason equals AnthropicJson.ToolUse, so a reply that stopped for another
         /// reason never returns calls.
         /// </summary>
-        public StructuredStreamResult ToTranslationResult()
+        public StructuredStreamResult ToResult()
         {
             ResultBuffer.ResponseEnvelope = Json.O(new object[]
             {
@@ -212,7 +210,7 @@ namespace RalteRix.Core
         }
     }
 
-    internal sealed class OpenAiTranslationDecoder
+    internal sealed class OpenAiStreamDecoder
     {
         private readonly Action<string> onText;
         /// <summary>
@@ -222,7 +220,7 @@ namespace RalteRix.Core
         private readonly SortedDictionary<int, string[]> calls = new SortedDictionary<int, string[]>();
         public readonly StructuredStreamResult ResultBuffer = new StructuredStreamResult();
 
-        public OpenAiTranslationDecoder(Action<string> onText)
+        public OpenAiStreamDecoder(Action<string> onText)
         {
             this.onText = onText;
         }
@@ -232,33 +230,31 @@ namespace RalteRix.Core
         /// </summary>
         public void Accept(string data)
         {
-            if (data == SqlFuzzyBackend.OpenAiDoneSentinel)
+            if (data == StreamProtocol.OpenAiDoneSentinel)
             {
                 return;
             }
             var evt = Json.Parse(data);
-            if (Json.Get(evt, SqlFuzzyBackend.AnthropicKeyError) != null)
+            if (Json.Get(evt, StreamProtocol.AnthropicKeyError) != null)
             {
-                throw new AssistantException(SqlFuzzyBackend.OpenAiErrorPrefix + (Json.Str(Json.Get(evt, SqlFuzzyBackend.AnthropicKeyError), AnthropicJson.EvMessage) ?? data));
+                throw new AssistantException(StreamProtocol.OpenAiErrorPrefix + (Json.Str(Json.Get(evt, StreamProtocol.AnthropicKeyError), AnthropicJson.EvMessage) ?? data));
             }
             // Usage counts are assigned, not added, so the last chunk that reports them wins.
-            object usage = Json.Get(evt, AnthropicModels.EnvelopeUsage);
+            object usage = Json.Get(evt, OpenAiJson.EnvelopeUsage);
             var usageInput = Json.Get(usage, AnthropicJson.EvPromptTokens);
-            if (usageInput is double)
+            if (usageInput is double promptTokens)
             {
-                double promptTokens = (double)usageInput;
                 ResultBuffer.InputTokens = (int)promptTokens;
             }
             var usageOutput = Json.Get(usage, AnthropicJson.EvCompletionTokens);
-            if (usageOutput is double)
+            if (usageOutput is double completionTokens)
             {
-                double completionTokens = (double)usageOutput;
                 ResultBuffer.OutputTokens = (int)completionTokens;
             }
 
             // Only the first choice is read, and a chunk with no choices ends here after its usage
             // is taken.
-            object choice = Json.Arr(Json.Get(evt, AnthropicModels.EnvelopeChoices)).FirstOrDefault();
+            object choice = Json.Arr(Json.Get(evt, OpenAiJson.EnvelopeChoices)).FirstOrDefault();
             if (choice == null)
             {
                 return;
@@ -272,14 +268,13 @@ namespace RalteRix.Core
                 onText?.Invoke(text);
             }
 
-            foreach (object call in Json.Arr(Json.Get(delta, SqlFuzzyBackend.JsonToolCalls)))
+            foreach (object call in Json.Arr(Json.Get(delta, StreamProtocol.JsonToolCalls)))
             {
-                object rawIndex = Json.Get(call, SqlFuzzyBackend.AnthropicKeyIndex);
+                object rawIndex = Json.Get(call, StreamProtocol.AnthropicKeyIndex);
                 int index;
                 // A call without a numeric index is treated as index 0.
-                if (rawIndex is double)
+                if (rawIndex is double d)
                 {
-                    double d = (double)rawIndex;
                     index = (int)d;
                 }
                 else
@@ -288,7 +283,7 @@ namespace RalteRix.Core
                 }
                 if (!calls.TryGetValue(index, out string[] slot))
                 {
-                    slot = new[] { SqlFuzzyBackend.EmptyString, SqlFuzzyBackend.EmptyString, SqlFuzzyBackend.EmptyString };
+                    slot = new[] { StreamProtocol.EmptyString, StreamProtocol.EmptyString, StreamProtocol.EmptyString };
                     calls[index] = slot;
                 }
                 // The id is replaced whenever present, but name and argument text are appended
@@ -298,7 +293,7 @@ namespace RalteRix.Core
                 {
                     slot[0] = Json.Str(call, AnthropicJson.EvId);
                 }
-                object function = Json.Get(call, SqlFuzzyBackend.JsonFunction);
+                object function = Json.Get(call, StreamProtocol.JsonFunction);
                 if (Json.Str(function, AnthropicJson.EvName) != null)
                 {
                     slot[1] += Json.Str(function, AnthropicJson.EvName);
@@ -314,11 +309,11 @@ namespace RalteRix.Core
         /// Call this only once, after the stream ends, because every call appends all slots to
         /// ToolCalls again. Unlike the other decoder, tool calls are kept whatever the stop reason.
         /// </summary>
-        public StructuredStreamResult ToTranslationResult()
+        public StructuredStreamResult ToResult()
         {
             // Each envelope entry keeps the arguments as raw text inside a function object, with
             // JsonFunction used as both the type value and the key.
-            var blocks = calls.Values.Select(c => (object)Json.O(new object[] { AnthropicJson.EvId, c[0], AnthropicJson.Type, SqlFuzzyBackend.JsonFunction, SqlFuzzyBackend.JsonFunction, Json.O(new object[] { AnthropicJson.EvName, c[1], AnthropicJson.EvArguments, c[2] }) })).ToList();
+            var blocks = calls.Values.Select(c => (object)Json.O(new object[] { AnthropicJson.EvId, c[0], AnthropicJson.Type, StreamProtocol.JsonFunction, StreamProtocol.JsonFunction, Json.O(new object[] { AnthropicJson.EvName, c[1], AnthropicJson.EvArguments, c[2] }) })).ToList();
             // Content is null rather than empty when no text arrived, and the tool-call list is
             // attached only when at least one call was seen.
             var envelope = Json.O(new object[]
@@ -328,7 +323,7 @@ namespace RalteRix.Core
             });
             if (blocks.Count > 0)
             {
-                envelope[SqlFuzzyBackend.JsonToolCalls] = blocks;
+                envelope[StreamProtocol.JsonToolCalls] = blocks;
             }
             ResultBuffer.ResponseEnvelope = envelope;
             foreach (string[] call in calls.Values)
@@ -338,7 +333,7 @@ namespace RalteRix.Core
                 {
                     // Empty arguments parse as EmptyJsonObject. Text that fails to parse gives
                     // null input, while the envelope keeps the raw text.
-                    input = Json.Parse(string.IsNullOrEmpty(call[2]) ? SqlFuzzyBackend.EmptyJsonObject : call[2]);
+                    input = Json.Parse(string.IsNullOrEmpty(call[2]) ? StreamProtocol.EmptyJsonObject : call[2]);
                 }
                 catch
                 {
@@ -354,7 +349,7 @@ namespace RalteRix.Core
     /// Wire names of the two streaming protocols (Anthropic Messages and OpenAI Chat Completions
     /// server-sent events), the endpoints, and the fixed texts the decoders and CompileError use.
     /// </summary>
-    internal static class SqlFuzzyBackend
+    internal static class StreamProtocol
     {
         public const string AnthropicMessagesUrl = AssistantConversation.ApiUrl;
         public const string OpenAiChatUrl = AssistantConversation.OpenAIUrl;
@@ -421,7 +416,7 @@ namespace RalteRix.Core
     }
 
     /// <summary>Top-level keys of an OpenAI streamed chunk.</summary>
-    internal static class AnthropicModels
+    internal static class OpenAiJson
     {
         public const string EnvelopeUsage = "usage";
         public const string EnvelopeChoices = "choices";
