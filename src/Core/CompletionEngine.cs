@@ -15,7 +15,7 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Text;
 
-using Ma = RalteRix.My.Resources;
+using Res = RalteRix.My.Resources;
 
 namespace RalteRix.Core
 {
@@ -131,9 +131,9 @@ namespace RalteRix.Core
                         break;
 
                     case ContextKind.Procedure:
-                        // System procedures are kept only when their name starts with Ma.sp_
+                        // System procedures are kept only when their name starts with Res.sp_
                         // (ignoring case). MakeItem then ranks procedures at 10 + 2 = 12.
-                        AddObjects(db, items, o => o.Kind == ObjectKind.Procedure && (!o.IsSystem || o.Name.StartsWith(Ma.sp_, StringComparison.OrdinalIgnoreCase)), ctx, 10);
+                        AddObjects(db, items, o => o.Kind == ObjectKind.Procedure && (!o.IsSystem || o.Name.StartsWith(Res.sp_, StringComparison.OrdinalIgnoreCase)), ctx, 10);
                         // The parameter expansion is applied here, not inside the unqualified
                         // AddObjects, which never appends it. This loop runs before AddSchemas and
                         // AddDatabases, so at this point the list holds only the procedure items
@@ -189,27 +189,27 @@ namespace RalteRix.Core
                         // above the columns at 10.
                         if (ctx.GroupByExpressions.Count > 0)
                         {
-                            var expr = string.Join(Ma.comma, ctx.GroupByExpressions);
+                            var expr = string.Join(Res.comma, ctx.GroupByExpressions);
                             // Display is capped at 60 characters. A 75-character joined list shows
-                            // its first 57 characters plus Ma.ellipsis, while Insert keeps the
+                            // its first 57 characters plus Res.ellipsis, while Insert keeps the
                             // full text. FilterText is only the first expression, so typing its
                             // start matches the item.
                             items.Add(new CompletionItem
                             {
-                                Display = expr.Length > 60 ? expr.Substring(0, 57) + Ma.ellipsis : expr,
-                                Detail = Ma.groupByMarker,
+                                Display = expr.Length > 60 ? expr.Substring(0, 57) + Res.ellipsis : expr,
+                                Detail = Res.groupByMarker,
                                 Insert = expr,
                                 FilterText = ctx.GroupByExpressions[0],
                                 Kind = ItemKind.Snippet,
                                 Priority = -5,
-                                Description = Ma.groupBySpace + string.Join(Ma.spaceColonSpace, ctx.GroupByExpressions)
+                                Description = Res.groupBySpace + string.Join(Res.spaceColonSpace, ctx.GroupByExpressions)
                             });
                         }
                         AddColumns(ctx, db, items, 10);
                         AddAliases(ctx, items, 20);
-                        // Variables jump from 25 to 0 once the prefix starts with Ma.At, putting
+                        // Variables jump from 25 to 0 once the prefix starts with Res.At, putting
                         // them ahead of the columns at 10.
-                        AddVariables(ctx, items, ctx.Prefix.StartsWith(Ma.At) ? 0 : 25);
+                        AddVariables(ctx, items, ctx.Prefix.StartsWith(Res.At) ? 0 : 25);
                         AddFunctions(items, 30);
                         AddKeywords(items, 40);
                         break;
@@ -308,7 +308,7 @@ namespace RalteRix.Core
                             if (other == null) { IsLoading = true; return; }
                             // An empty middle part, as in "db..", means the other database's
                             // DefaultSchema.
-                            var schema = parts[1] == Ma.empty ? other.DefaultSchema : parts[1];
+                            var schema = parts[1] == Res.empty ? other.DefaultSchema : parts[1];
                             if (other.HasSchema(schema))
                                 AddObjects(other, schema, items, kindFilter, ctx);
                             // Returns even when the schema does not exist, so a known database
@@ -334,7 +334,7 @@ namespace RalteRix.Core
                     IsLoading = _metadata != null;
                     return;
                 }
-                var found = otherDb.Find(parts[1] == Ma.empty ? null : parts[1], parts[2]);
+                var found = otherDb.Find(parts[1] == Res.empty ? null : parts[1], parts[2]);
                 if (found != null)
                     AddColumnsFor(new TableRef { Database = parts[0], Schema = found.Schema, Name = found.Name }, ctx, db, items, 0);
             }
@@ -343,9 +343,9 @@ namespace RalteRix.Core
         // After CREATE, objects of the target kind are marked to have their definition scripted on commit.
         private void AddDdlAdvisories(SqlContext ctx, DatabaseMetadata db, List<CompletionItem> items)
         {
-            // Applies only after the Ma.verb_CREATE verb, for targets other than tables and
+            // Applies only after the Res.verb_CREATE verb, for targets other than tables and
             // synonyms, and only with a current database.
-            if (ctx.DdlVerb != Ma.verb_CREATE || ctx.DdlTarget == DdlTarget.Table || ctx.DdlTarget == DdlTarget.Synonym || db == null)
+            if (ctx.DdlVerb != Res.verb_CREATE || ctx.DdlTarget == DdlTarget.Table || ctx.DdlTarget == DdlTarget.Synonym || db == null)
                 return;
 
             foreach (var it in items)
@@ -356,7 +356,7 @@ namespace RalteRix.Core
                 {
                     it.ScriptDefinitionOnCommit = true;
                     it.SourceDatabase = db.Name;
-                    it.Description = Ma.sourceOnCommit + it.Description;
+                    it.Description = Res.sourceOnCommit + it.Description;
                 }
                     
             }
@@ -469,12 +469,12 @@ namespace RalteRix.Core
                     ctx.Kind == ContextKind.ObjectName &&
                     ctx.DdlTarget == DdlTarget.Any &&
                     o.IsRowSource &&
-                    ctx.PreviousWord != Ma.into && ctx.PreviousWord != Ma.table && ctx.PreviousWord != Ma.view && ctx.PreviousWord != Ma.synonym && ctx.PreviousWord != Ma.XXXX)
+                    ctx.PreviousWord != Res.into && ctx.PreviousWord != Res.table && ctx.PreviousWord != Res.view && ctx.PreviousWord != Res.synonym && ctx.PreviousWord != Res.update)
                 {
                     // Each object gets an alias checked against a fresh copy of the taken names.
                     // The reservation made by MakeAlias is discarded, so candidates never affect
                     // each other's aliases.
-                    insert = insert + Ma.wordSeparator + MakeAlias(o.Name, new HashSet<string>(aliasTaken, StringComparer.OrdinalIgnoreCase));
+                    insert = insert + Res.wordSeparator + MakeAlias(o.Name, new HashSet<string>(aliasTaken, StringComparer.OrdinalIgnoreCase));
                 }
 
                 items.Add(MakeItem(o, db, ctx, insert, o.Name, priority));
@@ -530,28 +530,28 @@ namespace RalteRix.Core
 
             var sb = new StringBuilder();
             // Header: kind label, then database.schema.name. Synonyms with a known target also get
-            // Ma.arrow and the target.
-            sb.Append(o.KindLabel).Append(Ma.space).Append(db.Name).Append('.').Append(o.Schema).Append('.').Append(o.Name);
+            // Res.arrow and the target.
+            sb.Append(o.KindLabel).Append(Res.space).Append(db.Name).Append('.').Append(o.Schema).Append('.').Append(o.Name);
             if (o.Kind == ObjectKind.Synonym && o.SynonymTarget != null)
-                sb.Append(Ma.arrow).Append(o.SynonymTarget);
+                sb.Append(Res.arrow).Append(o.SynonymTarget);
 
             var def = o.Target;
-            // At most 20 parameters are listed. Any more add only Ma.comma_ellipsis.
+            // At most 20 parameters are listed. Any more add only Res.comma_ellipsis.
             if (def.Parameters.Count > 0)
             {
-                sb.Append(Ma.space_hyph_space);
+                sb.Append(Res.space_hyph_space);
                 foreach (var p in def.Parameters.Take(20))
-                    sb.Append(Ma.comma_space).Append(p.Name).Append(' ').Append(p.TypeName).Append(p.IsOutput ? Ma.space_OUTPUT : Ma.empty);
-                if (def.Parameters.Count > 20) sb.Append(Ma.comma_ellipsis);
+                    sb.Append(Res.comma_space).Append(p.Name).Append(' ').Append(p.TypeName).Append(p.IsOutput ? Res.space_OUTPUT : Res.empty);
+                if (def.Parameters.Count > 20) sb.Append(Res.comma_ellipsis);
             }
             // At most 25 columns are listed. With 30 columns, 25 are written and then the total of
-            // 30 follows Ma.commaEllipis_OPEN.
+            // 30 follows Res.commaEllipis_OPEN.
             if (def.Columns.Count > 0)
             {
-                sb.Append(Ma.space_OPEN);
+                sb.Append(Res.space_OPEN);
                 foreach (var c in def.Columns.Take(25))
-                    sb.Append(Ma.comma_space).Append(c.Name).Append(Ma.space).Append(c.Describe());
-                if (def.Columns.Count > 25) sb.Append(Ma.commaEllipis_OPEN).Append(def.Columns.Count).Append(Ma.space_closingParenthesis);
+                    sb.Append(Res.comma_space).Append(c.Name).Append(Res.space).Append(c.Describe());
+                if (def.Columns.Count > 25) sb.Append(Res.commaEllipis_OPEN).Append(def.Columns.Count).Append(Res.space_closingParenthesis);
             }
             return sb.ToString();
         }
@@ -571,7 +571,7 @@ namespace RalteRix.Core
                     FilterText = cte.Name,
                     Kind = ItemKind.Cte,
                     Priority = priority,
-                    Description = Ma.commonTableExpr + string.Join(Ma.comma, cte.Columns)
+                    Description = Res.commonTableExpr + string.Join(Res.comma, cte.Columns)
                 });
             }
             foreach (var t in ctx.LocalTables.Values)
@@ -583,7 +583,7 @@ namespace RalteRix.Core
                     FilterText = t.Name,
                     Kind = ItemKind.LocalTable,
                     Priority = priority,
-                    Description = (t.Name.StartsWith(Ma.At) ? Ma.temporaryTable : Ma.tempTable) + Ma.spaceColonSpace + string.Join(Ma.comma, t.Columns)
+                    Description = (t.Name.StartsWith(Res.At) ? Res.temporaryTable : Res.tempTable) + Res.spaceColonSpace + string.Join(Res.comma, t.Columns)
                 });
             }
         }
@@ -607,7 +607,7 @@ namespace RalteRix.Core
                     FilterText = s,
                     Kind = ItemKind.Schema,
                     Priority = priority,
-                    Description = Ma.schemaOfData + db.Name + Ma.dot + s
+                    Description = Res.schemaOfData + db.Name + Res.dot + s
                 });
             }
         }
@@ -628,7 +628,7 @@ namespace RalteRix.Core
                     FilterText = n,
                     Kind = ItemKind.Database,
                     Priority = priority,
-                    Description = Ma.databaseOnServer + n
+                    Description = Res.databaseOnServer + n
                 });
             }
         }
@@ -671,7 +671,7 @@ namespace RalteRix.Core
             {
                 // A derived table with no recorded columns yields an empty list and never reaches
                 // the catalog.
-                foreach (var c in t.DerivedColumns ?? new List<string>()) list.Add(new ColumnInfo { Name = c, Description = Ma.from + exposed });
+                foreach (var c in t.DerivedColumns ?? new List<string>()) list.Add(new ColumnInfo { Name = c, Description = Res.from + exposed });
                 return list;
             }
 
@@ -679,7 +679,7 @@ namespace RalteRix.Core
             if (t.Schema == null && t.Database == null && ctx.Ctes.TryGetValue(t.Name, out var cte))
             {
                 foreach (var c in cte.Columns)
-                    list.Add(new ColumnInfo { Name = c, Description = Ma.cte_colon + cte.Name });
+                    list.Add(new ColumnInfo { Name = c, Description = Res.cte_colon + cte.Name });
                 return list;
             }
             // Declared tables are matched by name alone, even when a schema or database was
@@ -687,7 +687,7 @@ namespace RalteRix.Core
             if (ctx.LocalTables.TryGetValue(t.Name, out var local))
             {
                 foreach (var c in local.Columns)
-                    list.Add(new ColumnInfo { Name = c, Description = Ma.variable_colon + local.Name });
+                    list.Add(new ColumnInfo { Name = c, Description = Res.variable_colon + local.Name });
                 return list;
             }
 
@@ -702,8 +702,8 @@ namespace RalteRix.Core
                 list.Add(new ColumnInfo
                 {
                     Name = c.Name,
-                    TypeName = c.TypeName + (c.Nullable ? Ma.empty : Ma.notNullMarker),
-                    Description = c.Name + Ma.space + c.Describe() + Ma.spaceColonSpace + obj.KindLabel + Ma.wordSeparator + obj.Schema + Ma.dot + obj.Name,
+                    TypeName = c.TypeName + (c.Nullable ? Res.empty : Res.notNullMarker),
+                    Description = c.Name + Res.space + c.Describe() + Res.spaceColonSpace + obj.KindLabel + Res.wordSeparator + obj.Schema + Res.dot + obj.Name,
                     DbObj = obj,
                     Col = c,
                     Database = db.Name
@@ -760,10 +760,10 @@ namespace RalteRix.Core
                     bool ambiguous = nameCount[c.Name] > 1;
                     items.Add(new CompletionItem
                     {
-                        Display = ambiguous && exposed != null ? c.Name + Ma.doubleQuote_OPEN + exposed + Ma.closeParens_doubleQuote : c.Name,
-                        Detail = c.TypeName == null ? exposed : c.TypeName + (qualify && exposed != null ? Ma.detailFrom + exposed : Ma.empty),
+                        Display = ambiguous && exposed != null ? c.Name + Res.doubleQuote_OPEN + exposed + Res.closeParens_doubleQuote : c.Name,
+                        Detail = c.TypeName == null ? exposed : c.TypeName + (qualify && exposed != null ? Res.detailFrom + exposed : Res.empty),
                         Insert = (ambiguous || (qualify && _settings.QualifyColumnsWithAlias)) && exposed != null
-                            ? SqlLexer.QuoteIfNeeded(exposed) + Ma.dot + SqlLexer.QuoteIfNeeded(c.Name)
+                            ? SqlLexer.QuoteIfNeeded(exposed) + Res.dot + SqlLexer.QuoteIfNeeded(c.Name)
                             : SqlLexer.QuoteIfNeeded(c.Name),
                         FilterText = c.Name,
                         Kind = ItemKind.Column,
@@ -795,7 +795,7 @@ namespace RalteRix.Core
                     FilterText = exposed,
                     Kind = ItemKind.Alias,
                     Priority = priority,
-                    Description = (t.Alias != null ? Ma.as_colon : Ma.references_colon) + t
+                    Description = (t.Alias != null ? Res.as_colon : Res.references_colon) + t
                 });
             }
         }
@@ -814,7 +814,7 @@ namespace RalteRix.Core
                     FilterText = v,
                     Kind = ItemKind.Variable,
                     Priority = priority,
-                    Description = Ma.variableDescription
+                    Description = Res.variableDescription
                 });
             }
         }
@@ -827,9 +827,9 @@ namespace RalteRix.Core
             // Comments are removed first, so a comment between tokens does not break the adjacency
             // and previous-token checks below.
             var tokens = SqlLexer.Tokenize(text).Where(t => t.Kind != TokenKind.Comment).ToList();
-            // Only an operator token matching Ma.star that starts exactly at starIndex is
+            // Only an operator token matching Res.star that starts exactly at starIndex is
             // expanded. Otherwise the result is null.
-            int starPos = tokens.FindIndex(t => t.Start == starIndex && t.Kind == TokenKind.Operator && t.Text == Ma.star);
+            int starPos = tokens.FindIndex(t => t.Start == starIndex && t.Kind == TokenKind.Operator && t.Text == Res.star);
             if (starPos < 0) return null;
 
             // "alias.*" limits the expansion to one table
@@ -851,12 +851,12 @@ namespace RalteRix.Core
             }
 
             // The star must follow a comma or one of the listed words, or sit two tokens after
-            // Ma.wordTwoBeforeStar. A "*" used as multiplication is therefore left alone.
+            // Res.wordTwoBeforeStar. A "*" used as multiplication is therefore left alone.
             var before = first > 0 ? tokens[first - 1] : null;
             bool inSelectList = before != null &&
-                (before.Kind == TokenKind.Comma || before.IsWord(Ma.wordBeforeStar1) || before.IsWord(Ma.wordBeforeStar2) || before.IsWord(Ma.wordBeforeStar3)
-                 || first >= 2 && tokens[first - 2].IsWord(Ma.wordTwoBeforeStar)
-                 || before.IsWord(Ma.wordBeforeStar4) || before.IsWord(Ma.wordBeforeStar5));
+                (before.Kind == TokenKind.Comma || before.IsWord(Res.wordBeforeStar1) || before.IsWord(Res.wordBeforeStar2) || before.IsWord(Res.wordBeforeStar3)
+                 || first >= 2 && tokens[first - 2].IsWord(Res.wordTwoBeforeStar)
+                 || before.IsWord(Res.wordBeforeStar4) || before.IsWord(Res.wordBeforeStar5));
             if (!inSelectList) return null;
 
             // The context is analysed as if the caret were just after the star, to learn which
@@ -881,7 +881,7 @@ namespace RalteRix.Core
                 foreach (var c in ResolveColumns(t, ctx, db))
                 {
                     columns.Add(qualify && exposed != null
-                        ? SqlLexer.QuoteIfNeeded(exposed) + Ma.dot + SqlLexer.QuoteIfNeeded(c.Name)
+                        ? SqlLexer.QuoteIfNeeded(exposed) + Res.dot + SqlLexer.QuoteIfNeeded(c.Name)
                         : SqlLexer.QuoteIfNeeded(c.Name));
                 }
             }
@@ -900,7 +900,7 @@ namespace RalteRix.Core
             {
                 Start = start,
                 Length = tokens[starPos].End - start,
-                Text = string.Join(Ma.columnSeparator + newline + indent, columns)
+                Text = string.Join(Res.columnSeparator + newline + indent, columns)
             };
         }
 
@@ -913,7 +913,7 @@ namespace RalteRix.Core
             var result = new List<WildcardExpansion>();
             foreach (var t in SqlLexer.Tokenize(text))
             {
-                if (t.Start >= from && t.End <= to && t.Kind == TokenKind.Operator && t.Text == Ma.star)
+                if (t.Start >= from && t.End <= to && t.Kind == TokenKind.Operator && t.Text == Res.star)
                 {
                     var expansion = ExpandWildcard(text, t.Start, newline);
                     if (expansion != null)
@@ -952,7 +952,7 @@ namespace RalteRix.Core
                     var pkPairs = SuggestJoinsByPrimaryKeyOrFallback(obj.Target, pObj.Target);
                     if (pkPairs.Count > 0)
                     {
-                        var cond = string.Join(Ma.space_AND_space, pkPairs.Select(kv => SqlLexer.QuoteIfNeeded(a) + Ma.dot + SqlLexer.QuoteIfNeeded(kv.Key) + Ma.space_opEQUALS_space + SqlLexer.QuoteIfNeeded(b) + Ma.dot + SqlLexer.QuoteIfNeeded(kv.Value)));
+                        var cond = string.Join(Res.space_AND_space, pkPairs.Select(kv => SqlLexer.QuoteIfNeeded(a) + Res.dot + SqlLexer.QuoteIfNeeded(kv.Key) + Res.space_opEQUALS_space + SqlLexer.QuoteIfNeeded(b) + Res.dot + SqlLexer.QuoteIfNeeded(kv.Value)));
                         items.Add(new CompletionItem
                         {
                             Display = cond,
@@ -960,24 +960,24 @@ namespace RalteRix.Core
                             FilterText = cond,
                             Kind = ItemKind.Join,
                             Priority = 2,
-                            Description = Ma.columnNameCondition
+                            Description = Res.columnNameCondition
                         });
                     }
                 }
 
                 // Every foreign key between the two objects gives one condition, with its column
-                // pairs joined by Ma.space_AND_space.
+                // pairs joined by Res.space_AND_space.
                 foreach (var fk in db.ForeignKeysBetween(obj, pObj))
                 {
                     // Key holds the column of the object whose Id equals fk.ParentId, and Value
                     // the other object's column. The choice keeps the joined table's own column on
                     // the left, next to alias a.
                     var parentIsNew = fk.ParentId == obj.Target.Id;
-                    var cond = string.Join(Ma.space_AND_space, fk.Columns.Select(c =>
+                    var cond = string.Join(Res.space_AND_space, fk.Columns.Select(c =>
                     {
                         var child   = parentIsNew ? c.Key : c.Value;
                         var parent = parentIsNew ? c.Value : c.Key;
-                        return SqlLexer.QuoteIfNeeded(a) + Ma.dot + SqlLexer.QuoteIfNeeded(child) + Ma.space_opEQUALS_space + SqlLexer.QuoteIfNeeded(b) + Ma.dot + SqlLexer.QuoteIfNeeded(parent);
+                        return SqlLexer.QuoteIfNeeded(a) + Res.dot + SqlLexer.QuoteIfNeeded(child) + Res.space_opEQUALS_space + SqlLexer.QuoteIfNeeded(b) + Res.dot + SqlLexer.QuoteIfNeeded(parent);
                     }));
                     items.Add(new CompletionItem
                     {
@@ -986,7 +986,7 @@ namespace RalteRix.Core
                         FilterText = cond,
                         Kind = ItemKind.Join,
                         Priority = 0,
-                        Description = Ma.foreignKeyPrefix + fk.Name
+                        Description = Res.foreignKeyPrefix + fk.Name
                     });
                 }
             }
@@ -994,13 +994,13 @@ namespace RalteRix.Core
 
         /// <summary>
         /// Returns a single-column primary key. Otherwise it returns the column named exactly
-        /// Ma.idSuffix (ignoring case), so composite keys fall back to that name or to null.
+        /// Res.idSuffix (ignoring case), so composite keys fall back to that name or to null.
         /// </summary>
         internal static string GetSingleIdPKForJoin(DbObject t)
         {
             if (t.PrimaryKeyColumns.Count == 1) return t.PrimaryKeyColumns[0];
 
-            return t.Columns.FirstOrDefault(c => Same(c.Name, Ma.idSuffix))?.Name;
+            return t.Columns.FirstOrDefault(c => Same(c.Name, Res.idSuffix))?.Name;
         }
 
         /// <summary>
@@ -1009,11 +1009,11 @@ namespace RalteRix.Core
         /// </summary>
         private static readonly HashSet<string> _pkMatchBlacklist = new HashSet<string>(StringComparer.OrdinalIgnoreCase)
         {
-            Ma.idSuffix, Ma.nonKeyColumn1, Ma.nonKeyColumn2, Ma.keySuffix1, Ma.nonKeyColumn3, Ma.nonKeyColumn4, Ma.nonKeyColumn5,
-            Ma.nonKeyColumn6, Ma.nonKeyColumn7, Ma.nonKeyColumn8, Ma.nonKeyColumn9, Ma.nonKeyColumn10, Ma.nonKeyColumn11,
-            Ma.nonKeyColumn12, Ma.nonKeyColumn13, Ma.nonKeyColumn14, Ma.nonKeyColumn15, Ma.nonKeyColumn16, Ma.nonKeyColumn17,
-            Ma.nonKeyColumn18, Ma.nonKeyColumn19, Ma.nonKeyColumn20, Ma.nonKeyColumn21, Ma.nonKeyColumn22, Ma.nonKeyColumn23,
-            Ma.nonKeyColumn24, Ma.nonKeyColumn25, Ma.nonKeyColumn26, Ma.nonKeyColumn27
+            Res.idSuffix, Res.nonKeyColumn1, Res.nonKeyColumn2, Res.keySuffix1, Res.nonKeyColumn3, Res.nonKeyColumn4, Res.nonKeyColumn5,
+            Res.nonKeyColumn6, Res.nonKeyColumn7, Res.nonKeyColumn8, Res.nonKeyColumn9, Res.nonKeyColumn10, Res.nonKeyColumn11,
+            Res.nonKeyColumn12, Res.nonKeyColumn13, Res.nonKeyColumn14, Res.nonKeyColumn15, Res.nonKeyColumn16, Res.nonKeyColumn17,
+            Res.nonKeyColumn18, Res.nonKeyColumn19, Res.nonKeyColumn20, Res.nonKeyColumn21, Res.nonKeyColumn22, Res.nonKeyColumn23,
+            Res.nonKeyColumn24, Res.nonKeyColumn25, Res.nonKeyColumn26, Res.nonKeyColumn27
         };
 
         /// <summary>The table name followed by its singular forms.</summary>
@@ -1023,16 +1023,16 @@ namespace RalteRix.Core
             // shortened forms.
             yield return name;
 
-            // A name ending in Ma.pluralSuffix3 loses its last three characters and gains
-            // Ma.singularEnding. The later checks can also fire, so one name may yield several
+            // A name ending in Res.pluralSuffix3 loses its last three characters and gains
+            // Res.singularEnding. The later checks can also fire, so one name may yield several
             // forms.
-            if (name.EndsWith(Ma.pluralSuffix3, StringComparison.OrdinalIgnoreCase))
-                yield return name.Substring(0, name.Length - 3) + Ma.singularEnding;
+            if (name.EndsWith(Res.pluralSuffix3, StringComparison.OrdinalIgnoreCase))
+                yield return name.Substring(0, name.Length - 3) + Res.singularEnding;
 
-            if (name.EndsWith(Ma.pluralSuffix2, StringComparison.OrdinalIgnoreCase))
+            if (name.EndsWith(Res.pluralSuffix2, StringComparison.OrdinalIgnoreCase))
                 yield return name.Substring(0, name.Length - 2);
 
-            if (name.EndsWith(Ma.pluralSuffix1, StringComparison.OrdinalIgnoreCase))
+            if (name.EndsWith(Res.pluralSuffix1, StringComparison.OrdinalIgnoreCase))
                 yield return name.Substring(0, name.Length - 1);
         }
 
@@ -1063,11 +1063,11 @@ namespace RalteRix.Core
             if (firstPK != null)
             {
                 // firstTable's key is matched with a secondTable column named after firstTable.
-                // Each name form is tried with Ma.idSuffix, then Ma.pkSuffix1, then Ma.pkSuffix2;
+                // Each name form is tried with Res.idSuffix, then Res.pkSuffix1, then Res.pkSuffix2;
                 // the first hit wins.
                 foreach (var name in MatchColumnForJoin(firstTable.Name))
                 {
-                    var match = FindColumn(secondTable, name + Ma.idSuffix) ?? FindColumn(secondTable, name + Ma.pkSuffix1) ?? FindColumn(secondTable, name + Ma.pkSuffix2);
+                    var match = FindColumn(secondTable, name + Res.idSuffix) ?? FindColumn(secondTable, name + Res.pkSuffix1) ?? FindColumn(secondTable, name + Res.pkSuffix2);
                     if (match != null)
                     {
                         fieldmatches.Add(new KeyValuePair<string, string>(firstPK, match));
@@ -1081,7 +1081,7 @@ namespace RalteRix.Core
                 // Mirror case: the pair is reversed so that Key stays on firstTable.
                 foreach (var name in MatchColumnForJoin(secondTable.Name))
                 {
-                    var match = FindColumn(firstTable, name + Ma.idSuffix) ?? FindColumn(firstTable, name + Ma.pkSuffix1) ?? FindColumn(firstTable, name + Ma.pkSuffix2);
+                    var match = FindColumn(firstTable, name + Res.idSuffix) ?? FindColumn(firstTable, name + Res.pkSuffix1) ?? FindColumn(firstTable, name + Res.pkSuffix2);
                     if (match != null)
                     {
                         fieldmatches.Add(new KeyValuePair<string, string>(match, secondPK));
@@ -1094,12 +1094,12 @@ namespace RalteRix.Core
             foreach (var col in firstTable.Columns)
             {
                 // Last resort: the first non-blacklisted key-like column of firstTable that
-                // secondTable also has. The Ma.keySuffix3 ending is compared case-sensitively; the
+                // secondTable also has. The Res.keySuffix3 ending is compared case-sensitively; the
                 // other endings ignore case.
                 if (_pkMatchBlacklist.Contains(col.Name)) continue;
 
-                string colmatch = col.Name.EndsWith(Ma.idSuffix, StringComparison.OrdinalIgnoreCase) || col.Name.EndsWith(Ma.keySuffix1, StringComparison.OrdinalIgnoreCase) ||
-                                  col.Name.EndsWith(Ma.keySuffix2, StringComparison.OrdinalIgnoreCase) || col.Name.EndsWith(Ma.keySuffix3, StringComparison.Ordinal)
+                string colmatch = col.Name.EndsWith(Res.idSuffix, StringComparison.OrdinalIgnoreCase) || col.Name.EndsWith(Res.keySuffix1, StringComparison.OrdinalIgnoreCase) ||
+                                  col.Name.EndsWith(Res.keySuffix2, StringComparison.OrdinalIgnoreCase) || col.Name.EndsWith(Res.keySuffix3, StringComparison.Ordinal)
                                       ? FindColumn(secondTable, col.Name)
                                       : null;
                 if (colmatch != null)
@@ -1142,11 +1142,11 @@ namespace RalteRix.Core
                         sb.Append(char.ToLowerInvariant(ch));
                 }
             }
-            // A name with no letters falls back to Ma.defaultAlias. A result that is a reserved
-            // word or is listed in NotAnAlias gets Ma.underscore appended.
-            string baseAlias = sb.Length > 0 ? sb.ToString() : Ma.defaultAlias;
+            // A name with no letters falls back to Res.defaultAlias. A result that is a reserved
+            // word or is listed in NotAnAlias gets Res.underscore appended.
+            string baseAlias = sb.Length > 0 ? sb.ToString() : Res.defaultAlias;
             if (SqlKeywords.Reserved.Contains(baseAlias.ToUpperInvariant()) || SqlKeywords.NotAnAlias.Contains(baseAlias))
-                baseAlias += Ma.underscore;
+                baseAlias += Res.underscore;
 
             string alias = baseAlias;
             // Numbering starts at 2: with "co" taken, the tries are co2, then co3. With reserve
@@ -1187,13 +1187,13 @@ namespace RalteRix.Core
                         if (pkPairs.Count > 0)
                         {
                             string alias = MakeAlias(o.Name, aliasesUsed, false);
-                            var cond = string.Join(Ma.space_AND_space, pkPairs.Select(p => SqlLexer.QuoteIfNeeded(alias) + Ma.dot + SqlLexer.QuoteIfNeeded(p.Key) + Ma.space_opEQUALS_space + SqlLexer.QuoteIfNeeded(existing.Ref.ExposedName ?? existing.Obj.Name) + Ma.dot + SqlLexer.QuoteIfNeeded(p.Value)));
+                            var cond = string.Join(Res.space_AND_space, pkPairs.Select(p => SqlLexer.QuoteIfNeeded(alias) + Res.dot + SqlLexer.QuoteIfNeeded(p.Key) + Res.space_opEQUALS_space + SqlLexer.QuoteIfNeeded(existing.Ref.ExposedName ?? existing.Obj.Name) + Res.dot + SqlLexer.QuoteIfNeeded(p.Value)));
                             
                             bool qualify = _settings.QualifyObjects == SchemaQualification.Always || _settings.QualifyObjects == SchemaQualification.WhenNotDefault && !Same(o.Schema, db.DefaultSchema);
                             // A snippet is the object name (qualified by the same rule as
-                            // AddObjects), its alias, Ma.space_ON and the condition. FilterText is
+                            // AddObjects), its alias, Res.space_ON and the condition. FilterText is
                             // the object name, so typing the table name finds it.
-                            var snippet = (qualify ? SqlLexer.QuoteParts(o.Schema, o.Name) : SqlLexer.QuoteIfNeeded(o.Name)) + Ma.wordSeparator + SqlLexer.QuoteIfNeeded(alias) + Ma.space_ON + cond;
+                            var snippet = (qualify ? SqlLexer.QuoteParts(o.Schema, o.Name) : SqlLexer.QuoteIfNeeded(o.Name)) + Res.wordSeparator + SqlLexer.QuoteIfNeeded(alias) + Res.space_ON + cond;
                             items.Add(new CompletionItem
                             {
                                 Display = snippet,
@@ -1201,7 +1201,7 @@ namespace RalteRix.Core
                                 FilterText = o.Name,
                                 Kind = ItemKind.Join,
                                 Priority = 2,
-                                Description = Ma.columnName
+                                Description = Res.columnName
                             });
                         }
                     }
@@ -1212,15 +1212,15 @@ namespace RalteRix.Core
                         // As in AddJoinCondition, the new object's column goes on the left, next
                         // to its alias.
                         bool parentIsNew = fk.ParentId == o.Target.Id;
-                        var cond = string.Join(Ma.space_AND_space, fk.Columns.Select(c =>
+                        var cond = string.Join(Res.space_AND_space, fk.Columns.Select(c =>
                         {
                             var child   = parentIsNew ? c.Key : c.Value;
                             var parent = parentIsNew ? c.Value : c.Key;
-                            return SqlLexer.QuoteIfNeeded(alias) + Ma.dot + SqlLexer.QuoteIfNeeded(child) + Ma.space_opEQUALS_space + SqlLexer.QuoteIfNeeded(existing.Ref.ExposedName ?? existing.Obj.Name) + Ma.dot + SqlLexer.QuoteIfNeeded(parent);
+                            return SqlLexer.QuoteIfNeeded(alias) + Res.dot + SqlLexer.QuoteIfNeeded(child) + Res.space_opEQUALS_space + SqlLexer.QuoteIfNeeded(existing.Ref.ExposedName ?? existing.Obj.Name) + Res.dot + SqlLexer.QuoteIfNeeded(parent);
                         }));
 
                         bool qualify = _settings.QualifyObjects == SchemaQualification.Always || _settings.QualifyObjects == SchemaQualification.WhenNotDefault && !Same(o.Schema, db.DefaultSchema);
-                        var snippet = (qualify ? SqlLexer.QuoteParts(o.Schema, o.Name) : SqlLexer.QuoteIfNeeded(o.Name)) + Ma.wordSeparator + SqlLexer.QuoteIfNeeded(alias) + Ma.space_ON + cond;
+                        var snippet = (qualify ? SqlLexer.QuoteParts(o.Schema, o.Name) : SqlLexer.QuoteIfNeeded(o.Name)) + Res.wordSeparator + SqlLexer.QuoteIfNeeded(alias) + Res.space_ON + cond;
                         items.Add(new CompletionItem
                         {
                             Display = snippet,
@@ -1228,7 +1228,7 @@ namespace RalteRix.Core
                             FilterText = o.Name,
                             Kind = ItemKind.Join,
                             Priority = 0,
-                            Description = Ma.foreignKey + fk.Name
+                            Description = Res.foreignKey + fk.Name
                         });
                     }
                 }
@@ -1249,7 +1249,7 @@ namespace RalteRix.Core
                 if (inFromClause)
                 {
                     // words that usually follow a table in a FROM clause
-                    if (k.EndsWith(Ma.JOIN) || k == Ma.AS || k == Ma.ON || k == Ma.ONLY || k.EndsWith(Ma.OUTER) || k == Ma.USING || k == Ma.UNNEST)
+                    if (k.EndsWith(Res.JOIN) || k == Res.AS || k == Res.ON || k == Res.ONLY || k.EndsWith(Res.OUTER) || k == Res.USING || k == Res.UNNEST)
                         p -= 5;
                 }
 
@@ -1262,7 +1262,7 @@ namespace RalteRix.Core
                 {
                     // After "left outer", the keyword LEFT OUTER JOIN gives 2, so Insert and
                     // FilterText become just the last word.
-                    insert = filter = string.Join(Ma.wordSeparator, text.Split(' ').Skip(upleft).ToArray());
+                    insert = filter = string.Join(Res.wordSeparator, text.Split(' ').Skip(upleft).ToArray());
                     p -= 3;
                 }
 
@@ -1273,7 +1273,7 @@ namespace RalteRix.Core
                     FilterText = filter,
                     Kind = ItemKind.Keyword,
                     Priority = p,
-                    Description = Ma.keyword
+                    Description = Res.keyword
                 });
             }
         }
@@ -1313,7 +1313,7 @@ namespace RalteRix.Core
             foreach (var f in SqlKeywords.Functions)
             {
                 var text = _settings.UppercaseKeywords ? f : f.ToLowerInvariant();
-                items.Add(new CompletionItem { Display = text, Insert = text, FilterText = text, Kind = ItemKind.Function, Priority = priority, Description = Ma.builtinFunction });
+                items.Add(new CompletionItem { Display = text, Insert = text, FilterText = text, Kind = ItemKind.Function, Priority = priority, Description = Res.builtinFunction });
             }
         }
 
@@ -1329,12 +1329,12 @@ namespace RalteRix.Core
                 items.Add(new CompletionItem
                 {
                     Display = sn.Shortcut,
-                    Insert = body.Replace(Ma.vbLf, Ma.empty),
+                    Insert = body.Replace(Res.caretMarker, Res.empty),
                     CaretOffset = caret,
                     FilterText = sn.Shortcut,
                     Kind = ItemKind.Snippet,
                     Priority = priority,
-                    Description = Ma.snippet + sn.Description + Ma.snippetBodySeparator + body.Replace(Ma.vbLf, Ma.empty)
+                    Description = Res.snippet + sn.Description + Res.snippetBodySeparator + body.Replace(Res.caretMarker, Res.empty)
                 });
             }
         }

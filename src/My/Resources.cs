@@ -32,7 +32,7 @@ namespace RalteRix.My
         public const string space_ON = " ON ";
         public const string notNullMarker = " NOT NULL";
         /// <summary>The caret marker of a snippet body: CaretOffset is taken at it and it is removed.</summary>
-        public const string vbLf = "$";
+        public const string caretMarker = "$";
         public const string snippetBodySeparator = "\n\n";
         public const string sp_ = "sp_";
         public const string defaultAlias = "t";
@@ -43,7 +43,7 @@ namespace RalteRix.My
         public const string table = "TABLE";
         public const string view = "VIEW";
         public const string synonym = "SYNONYM";
-        public const string XXXX = "UPDATE";
+        public const string update = "UPDATE";
         public const string wordBeforeStar1 = "SELECT";
         public const string wordBeforeStar2 = "DISTINCT";
         public const string wordBeforeStar3 = "ALL";
