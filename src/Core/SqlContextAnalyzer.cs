@@ -25,15 +25,15 @@ namespace RalteRix.Core
     {
         /// <summary>Keywords after which an object name is expected.</summary>
         static readonly HashSet<string> ObjectNameIntroducers =
-            A(Kw.Eg, Kw.fn, Kw.EH, Kw.ds, Kw.fo, Kw.fO, Kw.dU, Kw.dS, Kw.dT);
+            WordSet(Kw.Eg, Kw.fn, Kw.EH, Kw.ds, Kw.fo, Kw.fO, Kw.dU, Kw.dS, Kw.dT);
 
         /// <summary>Keywords after which a column is expected.</summary>
-        static readonly HashSet<string> OperandStarters = A(Kw.dr, Kw.GJ, Kw.hC, Kw.Bn, Kw.Hr, Kw.hc, Kw.hD,
+        static readonly HashSet<string> OperandStarters = WordSet(Kw.dr, Kw.GJ, Kw.hC, Kw.Bn, Kw.Hr, Kw.hc, Kw.hD,
             Kw.fN, Kw.EN, Kw.HT, Kw.GB, Kw.hd, Kw.Eo, Kw.EM, Kw.Em, Kw.EO, Kw.hE, Kw.he, Kw.hF, Kw.El,
             Kw.fF, Kw.HL, Kw.Gb, Kw.hf, Kw.hG);
 
         /// <summary>Keywords that open the clause the cursor may be in.</summary>
-        static readonly HashSet<string> ClauseKeywords = A(Kw.dr, Kw.Eg, Kw.GJ, Kw.Hr, Kw.hc, Kw.El, Kw.HL,
+        static readonly HashSet<string> ClauseKeywords = WordSet(Kw.dr, Kw.Eg, Kw.GJ, Kw.Hr, Kw.hc, Kw.El, Kw.HL,
             Kw.Gj, Kw.fn, Kw.fF, Kw.EL, Kw.EH, Kw.ds, Kw.hD, Kw.fN, Kw.EN, Kw.fo, Kw.fO, Kw.ew);
 
         /// <summary>
@@ -43,22 +43,22 @@ namespace RalteRix.Core
         static readonly HashSet<string> Keywords = new HashSet<string>(SqlKeywords.Reserved, StringComparer.OrdinalIgnoreCase);
 
         /// <summary>Words that, following the starter, do not name a common table expression.</summary>
-        static readonly HashSet<string> NonCteNames = A(Kw.hg, Kw.hH, Kw.hh, Kw.dx, Kw.hI, Kw.ew, Kw.ha,
+        static readonly HashSet<string> NonCteNames = WordSet(Kw.hg, Kw.hH, Kw.hh, Kw.dx, Kw.hI, Kw.ew, Kw.ha,
             Kw.hi, Kw.hJ, Kw.hj, Kw.fd, Kw.hK, Kw.fa, Kw.hk);
 
         /// <summary>Object type words; a starter right after one of them does not begin a statement.</summary>
-        static readonly HashSet<string> ObjectTypeWords = A(Kw.EI, Kw.Bp, Kw.BP, Kw.Bo, Kw.BQ, Kw.Hz, Kw.Bq,
+        static readonly HashSet<string> ObjectTypeWords = WordSet(Kw.EI, Kw.Bp, Kw.BP, Kw.Bo, Kw.BQ, Kw.Hz, Kw.Bq,
             Kw.hL, Kw.hl, Kw.hM, Kw.hm, Kw.HU, Kw.Hx, Kw.Hy, Kw.hN, Kw.hn, Kw.hO);
 
         /// <summary>Calls that keep an expression out of the grouping list.</summary>
-        static readonly HashSet<string> NonGroupableCalls = A(Kw.ho, Kw.hP, Kw.hp, Kw.hQ, Kw.hq, Kw.hR,
+        static readonly HashSet<string> NonGroupableCalls = WordSet(Kw.ho, Kw.hP, Kw.hp, Kw.hQ, Kw.hq, Kw.hR,
             Kw.hr, Kw.hS, Kw.hs, Kw.hT, Kw.ht, Kw.hU, Kw.hu, Kw.hV, Kw.hv);
 
         /// <summary>
         /// Every word set is built here with OrdinalIgnoreCase, so a lookup matches the script's
         /// text in any letter case, and repeated arguments collapse into one entry.
         /// </summary>
-        static HashSet<string> A(params string[] words)
+        static HashSet<string> WordSet(params string[] words)
             => new HashSet<string>(words, StringComparer.OrdinalIgnoreCase);
 
         /// <summary>
