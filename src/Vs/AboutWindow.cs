@@ -83,7 +83,7 @@ namespace RalteRix.Vs
             // exception is swallowed.
             header.MouseLeftButtonDown += (s, e) => { try { DragMove(); } catch { } };
             var headerRow = new DockPanel();
-            var close = U.Btn("", "TitleBarButton", Close, "\uE8BB");
+            var close = U.Btn("", "TitleBarButton", Close, G.Close);
             // White keeps the close glyph readable on the coloured header band.
             close.Foreground = System.Windows.Media.Brushes.White;
             close.VerticalAlignment = VerticalAlignment.Top;
@@ -157,18 +157,18 @@ namespace RalteRix.Vs
             // window never opens on top of this modal dialog.
             var manage = U.Btn(li.Valid ? "Manage licence" : "Activate",
                                li.Valid ? "SecondaryButton" : "PrimaryButton",
-                               () => { Close(); LicenseWindow.ShowWindow(); }, "\uEB95");
+                               () => { Close(); LicenseWindow.ShowWindow(); }, G.Certificate);
             manage.VerticalAlignment = VerticalAlignment.Center;
             // A valid licence shows edition, holder, expiry text and licence id; otherwise a
             // warning line and a prompt to activate are shown.
             var status = li.Valid
                 ? U.V(3,
-                    U.H(8, U.Icon("\uEB95", 15, "Success"),
+                    U.H(8, U.Icon(G.Certificate, 15, "Success"),
                            U.Txt(li.Edition + " licence", 14, "Success", FontWeights.SemiBold)),
                     U.Txt(li.Holder + "  ·  " + li.ExpiryText, 12.5),
                     U.Txt("Licence id " + li.KeyId, 11.5, "Faint"))
                 : U.V(3,
-                    U.H(8, U.Icon("\uE72E", 15, "Warning"),
+                    U.H(8, U.Icon(G.Lock, 15, "Warning"),
                            U.Txt("Not activated", 14, "Warning", FontWeights.SemiBold)),
                     U.Txt("Activate a licence key to start using RalteRix Studio.", 12.5));
             var row = new DockPanel();
@@ -210,8 +210,8 @@ namespace RalteRix.Vs
             Row(2, "Installed in", U.Txt(dir, 12, "Faint"));
             Row(3, "Support", SupportEmail());
 
-            var eula = U.Btn("Licence agreement", "SecondaryButton", ShowEula, "\uE8A5");
-            var updates = U.Btn("Check for updates", "SecondaryButton", CheckForUpdates, "\uE72C");
+            var eula = U.Btn("Licence agreement", "SecondaryButton", ShowEula, G.Doc);
+            var updates = U.Btn("Check for updates", "SecondaryButton", CheckForUpdates, G.Refresh);
             var logs = U.Btn("Open log folder", "GhostButton", () =>
             {
                 try
@@ -223,9 +223,9 @@ namespace RalteRix.Vs
                     Process.Start("explorer.exe", "\"" + Path.GetDirectoryName(Log.FilePath) + "\"");
                 }
                 catch { }
-            }, "\uE8B7");
+            }, G.Folder);
             return U.Card(U.V(10,
-                U.H(8, U.Icon("\uE946", 14, "Accent"), U.H3("Product")),
+                U.H(8, U.Icon(G.Info, 14, "Accent"), U.H3("Product")),
                 grid,
                 U.M(U.H(10, eula, updates, logs), 0, 4, 0, 0)));
         }
@@ -253,7 +253,7 @@ namespace RalteRix.Vs
                 // Clipboard access can throw when another process holds the clipboard; the copy
                 // then does nothing.
                 try { System.Windows.Clipboard.SetText("support@ralterix.example"); } catch { }
-            }, "\uE8C8");
+            }, G.Copy);
             copy.ToolTip = "Copy support email";
             copy.Padding = new Thickness(6, 0, 6, 0);
             return U.H(4, tb, copy);

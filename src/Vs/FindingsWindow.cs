@@ -96,7 +96,7 @@ namespace RalteRix.Vs
                             items.Select(i => (showLine ? "Line " + i.Line + "\t" : "") + i.Item + "\t" + i.Detail)));
                     }
                     catch { }
-                }, "\uE8C8");
+                }, G.Copy);
                 copy.Margin = new Thickness(0, 0, 8, 0);
                 bar.Children.Add(copy);
             }
@@ -197,7 +197,7 @@ namespace RalteRix.Vs
             PreviewKeyDown += (s, e) => { if (e.Key == Key.Escape) Close(); };
 
             var buttons = U.H(8, U.Btn("Cancel", "GhostButton", Close),
-                U.Btn("Rename", "PrimaryButton", () => ok(), "\uE73E"));
+                U.Btn("Rename", "PrimaryButton", () => ok(), G.Check));
             buttons.HorizontalAlignment = HorizontalAlignment.Right;
 
             Content = U.M(U.V(10, U.H3(title), U.Muted(hint, 12.5), box, error, buttons), 18, 16, 18, 16);

@@ -70,7 +70,7 @@ namespace RalteRix.Vs
 
             Border title = new Border { Padding = new Thickness(26, 20, 16, 20), Background = Theme.BandBrush(20) };
             title.MouseLeftButtonDown += (s, e) => { try { DragMove(); } catch { } };
-            Button close = U.Btn("", "TitleBarButton", Close, "\uE8BB");
+            Button close = U.Btn("", "TitleBarButton", Close, G.Close);
             close.Foreground = Brushes.White;
             close.VerticalAlignment = VerticalAlignment.Top;
             DockPanel titleRow = new DockPanel();
@@ -118,18 +118,18 @@ namespace RalteRix.Vs
 
             if (info.Valid && info.IsTrial)
                 body.Children.Add(U.Tint(U.V(4,
-                    U.H(8, U.Icon("\uE945", 15, "Accent"), U.Txt("Free trial active", 15, "Accent", FontWeights.SemiBold)),
+                    U.H(8, U.Icon(G.Sparkle, 15, "Accent"), U.Txt("Free trial active", 15, "Accent", FontWeights.SemiBold)),
                     U.Txt(info.TrialText + ".", 12.5, "Accent"),
                     U.Txt("Enter a licence key below any time to switch to the full version.", 12, "Accent")), "AccentSoft", 16, 10));
             else if (info.Valid)
                 body.Children.Add(U.Tint(U.V(4,
-                    U.H(8, U.Icon("\uEB95", 15, "Success"), U.Txt(info.Edition + " licence active", 15, "Success", FontWeights.SemiBold)),
+                    U.H(8, U.Icon(G.Certificate, 15, "Success"), U.Txt(info.Edition + " licence active", 15, "Success", FontWeights.SemiBold)),
                     U.Txt(info.Holder + " · " + info.ExpiryText + (info.NeverExpires ? "" : " (" + info.DaysLeft + " days left)"), 12.5, "Success"),
                     U.Txt("Licence id " + info.KeyId + (string.IsNullOrEmpty(info.MachineId) ? "" : " · bound to this computer"), 12, "Success")),
                     "SuccessSoft", 16, 10));
             else
                 body.Children.Add(U.Tint(U.V(4,
-                    U.H(8, U.Icon("\uE72E", 15, "Warning"), U.Txt("Not activated", 15, "Warning", FontWeights.SemiBold)),
+                    U.H(8, U.Icon(G.Lock, 15, "Warning"), U.Txt("Not activated", 15, "Warning", FontWeights.SemiBold)),
                     U.Txt(info.Problem + " RalteRix Studio suggestions, hover info and formatting work once a key is activated.", 12.5, "Warning")),
                     "WarningSoft", 16, 10));
 
@@ -137,7 +137,7 @@ namespace RalteRix.Vs
             if (info.TrialAvailable)
             {
                 TextBlock startMsg = U.Muted("", 12.5);
-                Button startTrial = U.Btn("Start " + 15 + "-day free trial", "PrimaryButton", () =>
+                Button startTrial = U.Btn("Start " + Licensing.Trial.Days + "-day free trial", "PrimaryButton", () =>
                 {
                     LicenseInfo started = Licensing.Licensing.StartTrial();
                     if (started.Valid)
@@ -151,9 +151,9 @@ namespace RalteRix.Vs
                         startMsg.Text = started.Problem;
                         startMsg.SetResourceReference(TextBlock.ForegroundProperty, "Danger");
                     }
-                }, "\uE945");
+                }, G.Sparkle);
                 body.Children.Add(U.M(U.Tint(U.V(8,
-                    U.Txt("Try RalteRix Studio free for " + 15 + " days — no key needed.", 13, "Accent", FontWeights.SemiBold),
+                    U.Txt("Try RalteRix Studio free for " + Licensing.Trial.Days + " days — no key needed.", 13, "Accent", FontWeights.SemiBold),
                     U.H(10, startTrial),
                     startMsg), "AccentSoft", 16, 10), 0, 14, 0, 0));
             }
@@ -162,7 +162,7 @@ namespace RalteRix.Vs
             Button copy = U.Btn("Copy", "SecondaryButton", () =>
             {
                 try { Clipboard.SetText(machineBox.Text); } catch { }
-            }, "\uE8C8");
+            }, G.Copy);
             body.Children.Add(U.M(U.Field("This computer's machine id", U.H(8, machineBox, copy),
                 "Send it with your order if you want a key bound to this computer."), 0, 18, 0, 0));
 
@@ -192,7 +192,7 @@ namespace RalteRix.Vs
                     msg.Text = result.Problem;
                     msg.SetResourceReference(TextBlock.ForegroundProperty, "Danger");
                 }
-            }, "\uEB95");
+            }, G.Certificate);
             Button remove = U.Btn("Remove licence", "GhostButton", () =>
             {
                 if (MessageBox.Show(this, "Remove the licence from this computer? RalteRix Studio stops working until a key is activated again.",
