@@ -309,7 +309,7 @@ namespace RalteRix
             // closes the box.
             string notes = string.IsNullOrEmpty(update.Notes) ? string.Empty : "\n\nWhat's new:\n" + update.Notes;
             MessageBoxResult result = System.Windows.MessageBox.Show(ProductInfo.Name + " " + update.LatestVersion +
-                " is available for download." + notes + "\n\nDownload it now from northwind.example?",
+                " is available for download." + notes + "\n\nDownload it now from " + ProductInfo.WebsiteText + "?",
                 ProductInfo.Name + " - Update available",
                 MessageBoxButton.YesNo, MessageBoxImage.Asterisk);
             if (result == MessageBoxResult.Yes)
@@ -329,7 +329,7 @@ namespace RalteRix
             string notes = string.IsNullOrEmpty(update.Notes) ? string.Empty : "\n\nWhat's new:\n" + update.Notes;
             MessageBoxResult result = System.Windows.MessageBox.Show(ProductInfo.Name +
                 " " + update.LatestVersion + " is required to keep using this version." +
-                notes + "\n\nDownload it now from northwind.example?",
+                notes + "\n\nDownload it now from " + ProductInfo.WebsiteText + "?",
                 ProductInfo.Name + " - Update required",
                 MessageBoxButton.YesNo, MessageBoxImage.Warning);
             if (result == MessageBoxResult.Yes)
