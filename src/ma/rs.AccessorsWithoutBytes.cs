@@ -1,8 +1,8 @@
 /*
- * Declares the accessors that the code calls and neither rs.cs nor rs.2.cs holds, in the form of
- * rs.2.cs. Each slot continues the naming sequence (A=0, a=1, B=2 ... z=51; a two-letter name XY
- * takes 52*X+Y). Their byte spans are not in the project, so each names none: offset 15494, where
- * the known spans end, and length 0.
+ * Declares the accessors that the code calls and neither rs.cs nor rs.LaterAccessors.cs holds, in
+ * the form of the latter. Each slot continues the naming sequence (A=0, a=1, B=2 ... z=51; a
+ * two-letter name XY takes 52*X+Y). Their byte spans are not in the project, so each names none:
+ * offset 15494, where the known spans end, and length 0.
  */
 namespace ma {
   internal partial class rs {
