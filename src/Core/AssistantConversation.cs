@@ -506,8 +506,8 @@ namespace RalteRix.Core
             TurnResult t = new TurnResult();
             // Usage numbers are read as doubles and truncated to int. A missing or non-numeric
             // count leaves that field at zero.
-            double u; if (Json.Get(usage, rs.bs()) is double) { u = (double)Json.Get(usage, rs.bs()); t.In = (int)u; }
-            if (Json.Get(usage, rs.bT()) is double) { u = (double)Json.Get(usage, rs.bT()); t.Out = (int)u; }
+            if (Json.Get(usage, rs.bs()) is double inputTokens) t.In = (int)inputTokens;
+            if (Json.Get(usage, rs.bT()) is double outputTokens) t.Out = (int)outputTokens;
             List<object> content = Json.Arr(Json.Get(obj, rs.bI()));
             // The whole content list is kept as the turn, so the history keeps tool requests as
             // well as text.
@@ -535,8 +535,8 @@ namespace RalteRix.Core
             object obj = ReadBody(status, body);
             object usage = Json.Get(obj, rs.bS());
             TurnResult t = new TurnResult();
-            double u; if (Json.Get(usage, rs.bV()) is double) { u = (double)Json.Get(usage, rs.bV()); t.In = (int)u; }
-            if (Json.Get(usage, rs.bv()) is double) { u = (double)Json.Get(usage, rs.bv()); t.Out = (int)u; }
+            if (Json.Get(usage, rs.bV()) is double inputTokens) t.In = (int)inputTokens;
+            if (Json.Get(usage, rs.bv()) is double outputTokens) t.Out = (int)outputTokens;
             // Only the first choice is read. A reply with no choices has a null message and throws
             // below.
             object choice = Json.Arr(Json.Get(obj, rs.bW())).FirstOrDefault();

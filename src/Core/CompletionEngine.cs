@@ -583,7 +583,7 @@ namespace RalteRix.Core
                     FilterText = t.Name,
                     Kind = ItemKind.LocalTable,
                     Priority = priority,
-                    Description = (t.Name.StartsWith(Res.At) ? Res.temporaryTable : Res.tempTable) + Res.spaceColonSpace + string.Join(Res.comma, t.Columns)
+                    Description = (t.Name.StartsWith(Res.At) ? Res.tableVariable : Res.tempTable) + Res.spaceColonSpace + string.Join(Res.comma, t.Columns)
                 });
             }
         }

@@ -131,8 +131,7 @@ namespace RalteRix.Core
                 {
                     using (var conn = connect(database))
                     {
-                        var metadata = MetadataReader.Load(conn, database);
-                        return metadata;
+                        return MetadataReader.Load(conn, database);
                     }
                 }
                 catch (Exception ex)

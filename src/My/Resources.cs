@@ -63,7 +63,7 @@ namespace RalteRix.My
         public const string groupBySpace = "GROUP BY ";
         public const string sourceOnCommit = "(definition scripted on commit) ";
         public const string commonTableExpr = "Common table expression: ";
-        public const string temporaryTable = "Table variable";
+        public const string tableVariable = "Table variable";
         public const string tempTable = "Temporary table";
         public const string schemaOfData = "Schema ";
         public const string databaseOnServer = "Database ";
