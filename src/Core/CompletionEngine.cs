@@ -1257,12 +1257,12 @@ namespace RalteRix.Core
                 var filter = text;
                 // When leading words of a multi-word keyword were already typed, only the rest is
                 // inserted and the item is raised by 3. Display keeps the full keyword.
-                var upleft = WordsJustBeforePrefix(k);
-                if (upleft > 0)
+                var typedWords = WordsJustBeforePrefix(k);
+                if (typedWords > 0)
                 {
                     // After "left outer", the keyword LEFT OUTER JOIN gives 2, so Insert and
                     // FilterText become just the last word.
-                    insert = filter = string.Join(Res.wordSeparator, text.Split(' ').Skip(upleft).ToArray());
+                    insert = filter = string.Join(Res.wordSeparator, text.Split(' ').Skip(typedWords).ToArray());
                     p -= 3;
                 }
 
