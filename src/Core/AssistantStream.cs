@@ -3,10 +3,10 @@
  * Each decoder is fed one data payload at a time and parses it as JSON. It adds text, token counts
  * and stop reason to its ResultBuffer as they arrive and forwards each text piece to onText
  * straight away. Tool calls are assembled from fragments spread over many events and parsed only
- * at the end, either at a block's stop event or in ToResult. ToResult is
- * called after the stream ends to build the assistant message envelope and finish the tool-call
- * list. An error payload raises AssistantException from inside the feed call. StreamProtocol,
- * AnthropicJson and OpenAiJson hold the wire names and fixed texts the decoders use.
+ * at the end, either at a block's stop event or in ToResult. ToResult is called after the stream
+ * ends to build the assistant message envelope and finish the tool-call list. An error payload
+ * raises AssistantException from inside the feed call. StreamProtocol, AnthropicJson and
+ * OpenAiJson hold the wire names and fixed texts the decoders use.
  */
 using System;
 using System.Collections.Generic;
