@@ -256,8 +256,8 @@ ORDER BY 1 DESC, 2, 3;";
                     else if (simpleAssign) { assignedInDeclare.Add(t.Text); if (next != null && next.Text.Length == 2) used.Add(t.Text); }
                     else used.Add(t.Text);
                 }
-                // Unused items assigned somewhere are reported as Issue, others as Style; the
-                // Detail says parameter when the item sits before the definition start.
+                // Unused items assigned somewhere are reported as AssignedNotRead, others as
+                // Unused; the Detail says parameter when the item sits before the definition start.
                 foreach (var d in declared.Values)
                 {
                     if (used.Contains(d.Text)) continue;

@@ -136,8 +136,8 @@ namespace RalteRix.Vs
                 => service.AddCommand(new MenuCommand((s, e) => Safe(name, () =>
                     { if (Licensed("RalteRix Assistant")) package.ShowAssistant(c => c.RunAction(action)); }), new CommandID(CommandSet, id)));
             // All four assistant commands use the same licence prompt text; their own name only
-            // appears in Safe's failure log. The work is handed to package.ShowAssistant with a callback that
-            // calls RunAction with the chosen action.
+            // appears in Safe's failure log. The work is handed to package.ShowAssistant with a
+            // callback that calls RunAction with the chosen action.
             Ask(AskExplainCmd, "Explain query", AssistantAction.Explain);
             Ask(AskOptimizeCmd, "Optimize query", AssistantAction.Optimize);
             Ask(AskBugsCmd, "Find bugs", AssistantAction.FindBugs);
