@@ -109,13 +109,13 @@ namespace RalteRix.Core
                         {
                             ct.ThrowIfCancellationRequested();
                             // Only lines starting with SsePrefix are passed on; blank separators
-                            // and other lines are skipped. The first five characters and any
-                            // following whitespace are removed before the rest goes to onData,
+                            // and other lines are skipped. The prefix and any following
+                            // whitespace are removed before the rest goes to onData,
                             // which runs inside this loop, so an exception it throws ends the
                             // stream.
                             if (line.StartsWith(StreamProtocol.SsePrefix, StringComparison.Ordinal))
                             {
-                                onData(line.Substring(5).TrimStart());
+                                onData(line.Substring(StreamProtocol.SsePrefix.Length).TrimStart());
                             }
                         }
                     }
